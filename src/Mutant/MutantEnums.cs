@@ -37,8 +37,9 @@ namespace Mutant
         public static void RegisterAllEnumExtensions()
         {
 
-            if (registed)
+            if (!registed)
             {
+                registed = true;
 
                 Plugin.ConversationID.RegisterValues();
                 Plugin.MutantCustomAction.RegisterValues();
@@ -56,6 +57,7 @@ namespace Mutant
             Plugin.MutantCustomAction.UnregisterValues();
             Plugin.MutantCustomSubBehaviourID.UnregisterValues();
             Mutant.Mutant_Dream.DreamID.UnregisterValues();
+            registed = false;
 
 
         }

@@ -1028,7 +1028,7 @@ namespace Mutant
                                     //复仇
                                     if (module.Plugin.generateshatred)
                                     {
-                                        ((module.HurtCreature[1] as Creature).killTag = self.abstractCreature);
+                                        (module.HurtCreature[1] as Creature).killTag = self.abstractCreature;
                                     }
 
                                     //可以食用一次

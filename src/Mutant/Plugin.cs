@@ -77,6 +77,8 @@ namespace Mutant
         public void OnEnable()
         {
             On.RainWorld.OnModsInit += Mod_Init;
+            On.RainWorld.OnModsInit += RainWorld_OnModsInit;
+            Fisobs.Core.Content.Register(new DeadHeadFisob());
             On.Player.ctor += Player_ctor;
             Mutant_Hook.Hook();
             Mutant_FoodBar.Hook();
@@ -466,6 +468,7 @@ namespace Mutant
             public static void RegisterValues()
             {
                 if (registed) return;
+                registed = true;
                 NSHMeetMutant = new("NSHMeetMutant", true);
                 MeetMutant_Init = new("MeetMutant_Init", true);
                 MeetMutant_Talk0 = new("MeetMutant_Talk0", true);
@@ -483,6 +486,7 @@ namespace Mutant
             {
                 if (registed == true)
                 {
+                    registed = false;
                     NSHMeetMutant.Unregister();
                     MeetMutant_Init.Unregister();
                     MeetMutant_Talk0.Unregister();

@@ -163,12 +163,12 @@ namespace Mutant.Mutant_Player
                 {
                     StoryGameSession storyGameSession = self.owner.room.game.GetStorySession;
                     global::SlugBase.SaveData.SlugBaseSaveData data = global::SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(storyGameSession.saveState.miscWorldSaveData);
-                    global::Mutant.Mutant_Player.MuatantSvaeData mydata;
-                    if (!data.TryGet<global::Mutant.Mutant_Player.MuatantSvaeData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), out mydata))
+                    global::Mutant.MuatantSvaeData mydata;
+                    if (!data.TryGet<global::Mutant.MuatantSvaeData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), out mydata))
                     {
                         if (mydata == null) mydata = new MuatantSvaeData();
                         mydata.Legnumber = Plugin.initalLegnumber;
-                        data.Set<global::Mutant.Mutant_Player.MuatantSvaeData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), mydata);
+                        data.Set<global::Mutant.MuatantSvaeData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), mydata);
                     }
                     tentaclenumber = mydata.Legnumber;
                 }
