@@ -351,7 +351,7 @@ namespace Mutant
                 }
                 for (int i = 0; i < 32; i++)
                 {
-                    setingan.Aktuator[i] = baca_seting_string_array(port, (byte)variabel.Aktuator, (byte)i);
+                    setingan.Aktuator[i] = baca_seting_string_array(port, (byte)variabel.Aktuator, (byte)i).TrimEnd('\0');
                 }
 
                 setingan.JumlahProses = baca_seting_int(port, (byte)variabel.JumlahProses);
@@ -543,7 +543,7 @@ namespace Mutant
             {
                 using (SerialPort port = new SerialPort(com_port.ToString()))
                 {
-                    port.BaudRate = 57600;
+                    port.BaudRate = 115200;
                     port.DataBits = 8;
                     port.Parity = Parity.None;
                     port.StopBits = StopBits.One;
@@ -614,11 +614,12 @@ namespace Mutant
             // Show save file dialog box
             Nullable<bool> result = dialog.ShowDialog();
 
-            setingan = ToDataSetingan();
-            if (setingan == null)
+            var xdata = ToDataSetingan();
+            if (xdata == null)
             {
                 return;
             }
+            setingan = xdata;
             var saveString = JsonSerializer.Serialize(setingan);
             if (result == true)
             {
