@@ -182,7 +182,7 @@ namespace Mutant
         public override AbstractPhysicalObject Parse(World world, EntitySaveData saveData, SandboxUnlock? unlock)
         {
             string[] onPlayerSaveData_ = saveData.CustomData.Split(';');
-            if (onPlayerSaveData_.Length < 5)
+            if (onPlayerSaveData_.Length < 4)
             {
                 onPlayerSaveData_ = new string[5];
             }

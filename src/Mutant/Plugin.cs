@@ -100,7 +100,7 @@ namespace Mutant
         {
             Player player = self.owner as Player;
             if (player.playerState.playerNumber == 0) OriginalPlayer = player;
-            if (player is not null && player.slugcatStats.name.value == "Mutamt")
+            if (player is not null && player.slugcatStats.name.value == "Mutant")
             {
                 bool b = PlayerModuleManager.PlayerModules.TryGetValue(player, out var playerModule);
                 if (b)
