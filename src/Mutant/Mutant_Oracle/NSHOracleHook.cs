@@ -74,7 +74,7 @@ namespace Mutant.Mutant_Oracle
             orig(self,eu);
             if (self.oracle.grabbedBy.Count > 0&&self.conversation!=null)
             {
-                foreach(var grapper in self.oracle.grabbedBy)
+                foreach(var grapper in self.oracle.grabbedBy.ToArray())
                     grapper.Release();
                 self.conversation.paused = true;
                 self.conversation.Interrupt(self.conversation.Translate("I know what you want to do, but it is a very unpleasant experience for any existence like us.<LINE>So please don't do this again."), 60);
