@@ -232,7 +232,7 @@ public class HealthState : CreatureState
     }
 }
 
-public class PlayerState : CreatureState
+public class PlayerState : HealthState
 {
     public int playerNumber;
     public SlugcatStats.Name slugcatCharacter;
