@@ -63,6 +63,12 @@ internal static class Scene
 
     public static SlugBaseSaveData Save(Player player) => player.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData();
 
+    public static PlayerModuleManager.PlayerModule Module(Player player)
+    {
+        PlayerModuleManager.PlayerModules.TryGetValue(player, out var module);
+        return module;
+    }
+
     public static MuatantSvaeData Record(Player player) => Save(player).ForceGet<MuatantSvaeData>("mutant" + player.playerState.playerNumber);
 
     /// <summary>Runs frames of the game and the camera, with the given input held.</summary>

@@ -12,12 +12,6 @@ using Xunit;
 [Collection("Host")]
 public class MutantBodyTests
 {
-    private static PlayerModuleManager.PlayerModule Mod(Player player)
-    {
-        PlayerModuleManager.PlayerModules.TryGetValue(player, out var module);
-        return module;
-    }
-
     private static Player.InputPackage Input(int x = 0, int y = 0, bool jmp = false, bool pckp = false)
     {
         return new Player.InputPackage { x = x, y = y, jmp = jmp, pckp = pckp };
@@ -51,7 +45,7 @@ public class MutantBodyTests
         Frames(player, 1);
         Assert.Equal(4, Scene.Record(player).Legnumber);
         Assert.Equal(0, player.CurrentFood);
-        Assert.True(Mod(player).ResetingLeg);
+        Assert.True(Scene.Module(player).ResetingLeg);
     }
 
     [Fact]
@@ -71,7 +65,7 @@ public class MutantBodyTests
 
         Frames(player, 1);
         Assert.True(player.dead);
-        Assert.False(Mod(player).Reviving);
+        Assert.False(Scene.Module(player).Reviving);
     }
 
     [Theory]
@@ -163,18 +157,18 @@ public class MutantBodyTests
         Frames(player, 1);
         player.Violence(null, null, player.firstChunk, null, Creature.DamageType.Stab, 1.5f, 0f);
         Assert.False(player.dead);
-        Assert.True(Mod(player).Reviving);
+        Assert.True(Scene.Module(player).Reviving);
         Assert.True(player.playerState.health < 0f);
 
         Frames(player, 287);
-        Assert.True(Mod(player).Reviving);
+        Assert.True(Scene.Module(player).Reviving);
         Assert.True(player.stun > 0);
         Assert.Equal(3, Scene.Record(player).Legnumber);
         Assert.Equal(2, player.room.updateList.OfType<Explosion>().Count());
         Assert.NotEmpty(player.room.updateList.OfType<MoreSlugcats.LightningBolt>());
 
         Frames(player, 1);
-        Assert.False(Mod(player).Reviving);
+        Assert.False(Scene.Module(player).Reviving);
         Assert.False(player.dead);
         Assert.Equal(1, Scene.Record(player).Legnumber);
         Assert.Equal(5, player.room.updateList.OfType<Explosion>().Count());
@@ -200,7 +194,7 @@ public class MutantBodyTests
             player.Violence(null, null, player.firstChunk, null, Creature.DamageType.Electric, 0.1f, 0f);
         }
         Assert.Equal(electrocution, player.dead);
-        Assert.Equal(!electrocution, Mod(player).Reviving);
+        Assert.Equal(!electrocution, Scene.Module(player).Reviving);
 
         Frames(player, 160);
         Assert.DoesNotContain(player.room.updateList.OfType<Explosion>(), e => e.rad == 200f);
@@ -238,25 +232,25 @@ public class MutantBodyTests
         Assert.Same(rock, player.grasps[0].grabbed);
 
         Frames(player, 1, Input(y: 1, pckp: true));
-        Assert.Same(rock, Mod(player).CatchItemList[0]);
+        Assert.Same(rock, Scene.Module(player).CatchItemList[0]);
         Assert.Null(player.grasps[0]);
         Assert.Equal(2, rock.collisionLayer);
         Assert.Contains(SoundID.Daddy_And_Bro_Tentacle_Release_Creature, player.room.soundsPlayed);
 
         Frames(player, 5);
-        Assert.InRange((Mod(player).PointList[0, 7, 0] - rock.firstChunk.pos).magnitude, 0f, 5f);
+        Assert.InRange((Scene.Module(player).PointList[0, 7, 0] - rock.firstChunk.pos).magnitude, 0f, 5f);
         Assert.False(player.CanIPickThisUp(rock));
         player.Grab(rock, 1);
         Frames(player, 1);
         Assert.Null(player.grasps[1]);
-        Assert.Same(rock, Mod(player).CatchItemList[0]);
+        Assert.Same(rock, Scene.Module(player).CatchItemList[0]);
 
         Frames(player, 1, Input(y: 1));
         Assert.True(player.CanIPickThisUp(rock));
         player.Grab(rock, 1);
         Frames(player, 1, Input(y: 1));
         Assert.Same(rock, player.grasps[1].grabbed);
-        Assert.Null(Mod(player).CatchItemList[0]);
+        Assert.Null(Scene.Module(player).CatchItemList[0]);
         Assert.Equal(0, rock.collisionLayer);
     }
 
@@ -268,7 +262,7 @@ public class MutantBodyTests
         PhysicalObject rock = player.room.AddItem(AbstractPhysicalObject.AbstractObjectType.Rock, player.firstChunk.pos);
         player.Grab(rock, 0);
         Frames(player, 20, Input(y: 1, pckp: true));
-        Assert.True(Mod(player).isinStorageMode);
+        Assert.True(Scene.Module(player).isinStorageMode);
         Assert.Same(rock, player.grasps[0].grabbed);
 
         Frames(player, 1);
@@ -277,12 +271,12 @@ public class MutantBodyTests
         Frames(player, 1, Input(x: 1));
         Frames(player, 1);
         Frames(player, 1, Input(x: 1));
-        Assert.Equal(2, Mod(player).choosingIndex);
+        Assert.Equal(2, Scene.Module(player).choosingIndex);
         Frames(player, 1, Input(x: -1));
-        Assert.Equal(1, Mod(player).choosingIndex);
+        Assert.Equal(1, Scene.Module(player).choosingIndex);
 
         Frames(player, 1, Input(pckp: true));
-        Assert.Same(rock, Mod(player).CatchItemList[1]);
+        Assert.Same(rock, Scene.Module(player).CatchItemList[1]);
         Assert.Null(player.grasps[0]);
         Assert.False(player.CanIPickThisUp(rock));
         player.Grab(rock, 0);
@@ -290,8 +284,8 @@ public class MutantBodyTests
         Assert.Null(player.grasps[0]);
 
         Frames(player, 1, Input(jmp: true));
-        Assert.False(Mod(player).isinStorageMode);
-        Assert.Same(rock, Mod(player).CatchItemList[1]);
+        Assert.False(Scene.Module(player).isinStorageMode);
+        Assert.Same(rock, Scene.Module(player).CatchItemList[1]);
     }
 
     [Theory]
@@ -306,24 +300,24 @@ public class MutantBodyTests
         }
         player.gravity = 0f;
         Frames(player, 5);
-        Assert.False(Mod(player).ResetingLeg);
+        Assert.False(Scene.Module(player).ResetingLeg);
         player.gravity = 0.9f;
         Frames(player, 1, Input(jmp: true));
-        Assert.Equal(walks, Mod(player).isinWalkingMode);
+        Assert.Equal(walks, Scene.Module(player).isinWalkingMode);
         if (!walks) return;
 
         Frames(player, 100);
-        Vector2 anchor = Mod(player).TubeLegCatchPos[2];
+        Vector2 anchor = Scene.Module(player).TubeLegCatchPos[2];
         Assert.True(player.room.GetTile(anchor).IsSolid());
-        Assert.Equal(anchor, Mod(player).PointList[2, 7, 0]);
+        Assert.Equal(anchor, Scene.Module(player).PointList[2, 7, 0]);
         Assert.InRange((player.firstChunk.pos - anchor).magnitude, 50f, 180f);
         Assert.Equal(1, player.room.soundsPlayed.Count(s => s == SoundID.Daddy_And_Bro_Tentacle_Grab_Terrain));
 
         float velY = 0f;
         player.onUpdate = p => velY = p.firstChunk.vel.y;
         Frames(player, 1, Input(jmp: true));
-        Assert.False(Mod(player).isinWalkingMode);
-        Assert.Equal(Vector2.zero, Mod(player).TubeLegCatchPos[2]);
+        Assert.False(Scene.Module(player).isinWalkingMode);
+        Assert.Equal(Vector2.zero, Scene.Module(player).TubeLegCatchPos[2]);
         Assert.Equal(velY - player.gravity + 10f, player.firstChunk.vel.y, 3);
     }
 
@@ -340,20 +334,20 @@ public class MutantBodyTests
         Spear spear = (Spear)player.room.AddItem(AbstractPhysicalObject.AbstractObjectType.Spear, player.firstChunk.pos);
         player.Grab(spear, 0);
         Frames(player, 20, Input(pckp: true));
-        Assert.Null(Mod(player).ReviveSpear);
+        Assert.Null(Scene.Module(player).ReviveSpear);
         Frames(player, 1, Input(pckp: true));
-        Assert.Same(spear, Mod(player).ReviveSpear);
+        Assert.Same(spear, Scene.Module(player).ReviveSpear);
 
         player.ThrowObject(0, false);
         spear.ChangeMode(Weapon.Mode.StuckInCreature);
         spear.stuckInObject = creature;
         Frames(player, 159);
-        Assert.Same(creature, Mod(player).RevivingCreature);
+        Assert.Same(creature, Scene.Module(player).RevivingCreature);
         Assert.True(player.stun > 0);
         Frames(player, 1);
         Assert.True(spear.slatedForDeletetion);
-        Assert.Null(Mod(player).ReviveSpear);
-        Assert.True(Mod(player).legisbreak);
+        Assert.Null(Scene.Module(player).ReviveSpear);
+        Assert.True(Scene.Module(player).legisbreak);
         Assert.Single(player.room.updateList.OfType<Explosion>());
         Assert.Equal(2, player.room.updateList.OfType<ExplosiveSpear.SpearFragment>().Count());
         Creature made = player.room.updateList.OfType<Creature>().Last();
@@ -377,13 +371,13 @@ public class MutantBodyTests
         for (int i = 0; i < 120; i++)
         {
             Frames(player, 1, Input(pckp: pick));
-            caught |= Mod(player).CatchItemList.Contains(fruit);
+            caught |= Scene.Module(player).CatchItemList.Contains(fruit);
         }
         Assert.Equal(eats, caught);
         Assert.Equal(eats, fruit.slatedForDeletetion);
         Assert.Equal(eats ? 1 : 0, player.CurrentFood);
         Assert.Equal(eats, player.room.soundsPlayed.Contains(SoundID.Slugcat_Eat_Meat_A));
-        Assert.DoesNotContain(fruit, Mod(player).CatchItemList);
+        Assert.DoesNotContain(fruit, Scene.Module(player).CatchItemList);
     }
 
     [Theory]
@@ -423,7 +417,7 @@ public class MutantBodyTests
         rifle.abstractRifle.setCurrentAmmo(3);
         player.Grab(rifle, 0);
         Frames(player, 20, Input(y: 1, pckp: true));
-        Assert.Same(rifle, Mod(player).CatchItemList[0]);
+        Assert.Same(rifle, Scene.Module(player).CatchItemList[0]);
 
         Frames(player, 1);
         Assert.Equal(autogun ? 2 : 3, rifle.abstractRifle.currentAmmo());
@@ -452,7 +446,7 @@ public class MutantBodyTests
         player.Die();
         player.Die();
         Assert.Equal(dies, player.dead);
-        Assert.Equal(!dies, Mod(player).Reviving);
+        Assert.Equal(!dies, Scene.Module(player).Reviving);
         Frames(player, 288);
         Assert.Equal(dies, player.dead);
         Assert.Equal(dies ? legs : legs - cost, Scene.Record(player).Legnumber);

@@ -18,12 +18,6 @@ using Xunit;
 [Collection("Host")]
 public class SpritesFoodBarItemTests
 {
-    private static PlayerModuleManager.PlayerModule Module(Player player)
-    {
-        PlayerModuleManager.PlayerModules.TryGetValue(player, out var module);
-        return module;
-    }
-
     private static RoomCamera.SpriteLeaser Leaser(RoomCamera camera, object drawable) => camera.spriteLeasers.First(l => l.drawableObject == drawable);
 
     private static RoomCamera.SpriteLeaser Leaser(Player player) => Leaser(player.room.game.cameras[0], player.graphicsModule);
@@ -68,7 +62,7 @@ public class SpritesFoodBarItemTests
 
         Player player = Scene.NewPlayer();
         RoomCamera camera = player.room.game.cameras[0];
-        var m = Module(player);
+        var m = Scene.Module(player);
         FSprite[] sprites = Leaser(player).sprites;
         Assert.Equal(16, m.whiskersprite);
         Assert.Equal(16 + 10 * 100, sprites.Length);
@@ -103,7 +97,7 @@ public class SpritesFoodBarItemTests
     public void HeartTumourAndEmptyBodyShowByLevels(int heartLevel, int headLevel, bool bodyEmpty, bool headEmpty, bool heartShown, bool patternShown, string tumour, bool headShown)
     {
         Player player = Scene.NewPlayer();
-        var m = Module(player);
+        var m = Scene.Module(player);
         Scene.Record(player).HeartLevel = heartLevel;
         m.headLevel = headLevel;
         m.isbodyempty = bodyEmpty;
@@ -127,7 +121,7 @@ public class SpritesFoodBarItemTests
     public void HeartBeatsWithItsTimer()
     {
         Player player = Scene.NewPlayer();
-        var m = Module(player);
+        var m = Scene.Module(player);
         Scene.Record(player).HeartLevel = 2;
         FSprite[] sprites = Leaser(player).sprites;
         m.heartbeatTimer = 0;
@@ -151,7 +145,7 @@ public class SpritesFoodBarItemTests
         room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().Set("mutant0", new MuatantSvaeData { Legnumber = 3, readyforending = true });
         PlayerHooks.setRedsIllness = false;
         Player player = room.AddPlayer(new Vector2(300f, 30f));
-        Assert.Equal(2, Module(player).headLevel);
+        Assert.Equal(2, Scene.Module(player).headLevel);
         Assert.Single(room.updateList.OfType<RedsIllnessEffect>());
         Assert.Same(player, room.updateList.OfType<RedsIllnessEffect>().Single().player);
         Assert.True(PlayerHooks.setRedsIllness);
@@ -196,7 +190,7 @@ public class SpritesFoodBarItemTests
     public void TailMeshTextureFollowsTheBendClampedTo90(float bend, float shift)
     {
         Player player = BentTail(bend);
-        var m = Module(player);
+        var m = Scene.Module(player);
         Assert.Same(m.tailmesh, Leaser(player).sprites[2]);
         Assert.Equal(Mathf.Clamp(bend, -90f, 90f), m.num, 2);
         AssertTailUVs(m.tailmesh, shift);
