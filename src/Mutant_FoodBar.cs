@@ -99,6 +99,8 @@ public class Mutant_FoodBar
                 mutantData.Legnumber = Mutant.Plugin.initalLegnumber;
                 saveData.Set("mutant" + 0, mutantData);
             }
+            // The same record is kept in the progression's data, where the continue page reads it.
+            SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(game.rainWorld.progression.miscProgressionData).Set("mutant" + 0, mutantData);
             var num = mutantData.Legnumber;
             // For example, Legnumber 2 gives 12, so the player needs 12 pips to hibernate.
             // Negative values and values above 3 all fall to 20.
@@ -124,8 +126,8 @@ public class Mutant_FoodBar
         if (slugcatNumber.value == "Mutant")
         {
             int a = 0;
-            // This reads the progression-wide misc data rather than a world save state, and seeds
-            // a missing record the same way as the session hook.
+            // This reads the progression-wide misc data, where the session hook keeps the story's
+            // record, and seeds a missing record the same way as the session hook.
             var saveData = SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(self.menu.manager.rainWorld.progression.miscProgressionData);
             if (!saveData.TryGet("mutant" + 0, out Mutant.MuatantSvaeData mutantData))
             {

@@ -49,6 +49,18 @@ public class MutantBodyTests
     }
 
     [Fact]
+    public void OutsideAStoryEachTentaclePastTheFourthCosts24Food()
+    {
+        Player player = Scene.NewPlayer(story: false);
+        Plugin.option.manytentaclesCheckBox.Value = true;
+        Scene.Module(player).Legnumber = 5;
+        player.AddFood(24);
+        Frames(player, 97);
+        Assert.Equal(6, Scene.Module(player).Legnumber);
+        Assert.Equal(0, player.CurrentFood);
+    }
+
+    [Fact]
     public void OvereatingTwitchesAndKillsAtTwentySeconds()
     {
         Player player = Mutant(4);
@@ -288,6 +300,26 @@ public class MutantBodyTests
         Assert.Same(rock, Scene.Module(player).CatchItemList[1]);
     }
 
+    [Fact]
+    public void PickOnAStoredSlotHandsTheItemBackToTheFirstFreeHand()
+    {
+        Player player = Mutant(3);
+        Plugin.option.AllTentaclesCheckBox.Value = true;
+        Spear spear = (Spear)player.room.AddItem(AbstractPhysicalObject.AbstractObjectType.Spear, player.firstChunk.pos);
+        player.Grab(spear, 0);
+        Frames(player, 20, Input(y: 1, pckp: true));
+        Frames(player, 1);
+        Frames(player, 1, Input(pckp: true));
+        Assert.Same(spear, Scene.Module(player).CatchItemList[0]);
+        Assert.Null(player.grasps[0]);
+
+        Frames(player, 1);
+        Frames(player, 1, Input(pckp: true));
+        Assert.Null(Scene.Module(player).CatchItemList[0]);
+        Assert.Same(spear, player.grasps[0].grabbed);
+        Assert.Null(player.grasps[1]);
+    }
+
     [Theory]
     [InlineData(3, true)]
     [InlineData(2, false)]
@@ -432,6 +464,21 @@ public class MutantBodyTests
         Frames(player, 300);
         Assert.Contains(player.room.updateList.OfType<PlayerRipple>(), r => (r.pos - lizard.firstChunk.pos).magnitude < 1f);
         Assert.NotEmpty(player.room.updateList.OfType<PlayerBubble>());
+    }
+
+    [Fact]
+    public void SensingSkipsACreatureWhoseAIHasNoFriendTracker()
+    {
+        Player player = Mutant(3, new Vector2(100f, 30f));
+        Plugin.option.ControllevelSlider.Value = "Deterred";
+        Creature untracked = player.room.AddCreature(CreatureTemplate.Type.GreenLizard, new Vector2(400f, 330f));
+        untracked.abstractCreature.abstractAI = new AbstractCreatureAI { RealAI = new ArtificialIntelligence() };
+        Creature tracked = player.room.AddCreature(CreatureTemplate.Type.GreenLizard, new Vector2(100f, 330f));
+        tracked.abstractCreature.abstractAI = new AbstractCreatureAI { RealAI = new ArtificialIntelligence { friendTracker = new FriendTracker() } };
+        untracked.gravity = tracked.gravity = 0f;
+        Frames(player, 300);
+        Assert.Contains(player.room.updateList.OfType<PlayerRipple>(), r => (r.pos - tracked.firstChunk.pos).magnitude < 1f);
+        Assert.DoesNotContain(player.room.updateList.OfType<PlayerRipple>(), r => (r.pos - untracked.firstChunk.pos).magnitude < 1f);
     }
 
     [Theory]

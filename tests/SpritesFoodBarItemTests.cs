@@ -266,6 +266,25 @@ public class SpritesFoodBarItemTests
     }
 
     [Fact]
+    public void ContinuePageShowsTheTentaclesGrownInPlay()
+    {
+        Player player = Scene.NewPlayer();
+        Scene.Record(player).Legnumber = 3;
+        player.AddFood(20);
+        Scene.Run(player.room.game, 97, player);
+        Assert.Equal(4, Scene.Record(player).Legnumber);
+
+        SlugcatSelectMenu menu = new SlugcatSelectMenu(player.room.game.manager);
+        HUD.FoodMeter meter = new SlugcatSelectMenu.SlugcatPageContinue(menu, null, 0, Plugin.SlugName).hud.foodMeter;
+        Assert.Equal(20, meter.survivalLimit);
+        for (int i = 0; i < 24; i++)
+        {
+            float[] c = Tier(i, 20);
+            AssertColor(c[0], c[1], c[2], meter.circles[i].circles[0].forceColor.Value);
+        }
+    }
+
+    [Fact]
     public void SleepScreenHudGets24PipsWithTierColoursAndEatenPips()
     {
         Player player = Scene.NewPlayer();
@@ -353,6 +372,18 @@ public class SpritesFoodBarItemTests
     }
 
     [Fact]
+    public void ASavedDeadHeadKeepsItsColourAndSize()
+    {
+        Room room = Scene.NewRoom();
+        DeadHeadAbstract saved = new DeadHeadAbstract(room.world, room.GetWorldCoordinate(new Vector2(200f, 100f)), room.game.GetNewID()) { hue = 0.3f, saturation = 0.7f, scaleX = 1.2f, scaleY = 1.4f };
+        DeadHeadAbstract head = (DeadHeadAbstract)ParseDeadHead(room, saved.ToString().Split("<oA>")[3]);
+        Assert.Equal(0.3f, head.hue, 3);
+        Assert.Equal(0.7f, head.saturation, 3);
+        Assert.Equal(1.2f, head.scaleX, 3);
+        Assert.Equal(1.4f, head.scaleY, 3);
+    }
+
+    [Fact]
     public void DeadHeadIsEatenInFiveBitesWithItsSpritePerBiteAndItsIconColour()
     {
         Player player = Scene.NewPlayer();
@@ -385,6 +416,7 @@ public class SpritesFoodBarItemTests
         Assert.DoesNotContain(camera.spriteLeasers, l => l.drawableObject == head);
 
         Icon icon = Content.fisobs[DeadHeadFisob.DeadHead].Icon;
+        Assert.Equal("icon_DeadHead", Futile.atlasManager.GetElementWithName(icon.SpriteName(0)).name);
         Color expected = Custom.HSL2RGB(0.25f, 0.65f, 0.4f);
         AssertColor(expected.r, expected.g, expected.b, icon.SpriteColor(icon.Data(head.abstractPhysicalObject)));
     }

@@ -157,7 +157,7 @@ namespace Mutant
 
         public override string ToString()
         {
-            return Fisobs.Core.Ext.SaveToString(this, "DeadHeadAbstract");
+            return Fisobs.Core.Ext.SaveToString(this, $"{hue};{saturation};{scaleX};{scaleY}");
         }
 
         public float saturation;

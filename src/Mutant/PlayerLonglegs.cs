@@ -542,6 +542,7 @@ namespace Mutant
                         !(upable is Player) &&
                         (upable as Creature).abstractCreature.abstractAI is not null &&
                         (upable as Creature).abstractCreature.abstractAI.RealAI is not null &&
+                        (upable as Creature).abstractCreature.abstractAI.RealAI.friendTracker is not null &&
                         (upable as Creature).abstractCreature.abstractAI.RealAI.friendTracker.friend is null &&
                         (upable as Creature).Template.bodySize >= 3 &&
                         module.CatchItemList[0] != upable &&
@@ -563,6 +564,7 @@ namespace Mutant
                         !(upable is Player) &&
                         (upable as Creature).abstractCreature.abstractAI is not null &&
                         (upable as Creature).abstractCreature.abstractAI.RealAI is not null &&
+                        (upable as Creature).abstractCreature.abstractAI.RealAI.friendTracker is not null &&
                         (upable as Creature).abstractCreature.abstractAI.RealAI.friendTracker.friend is null &&
                         module.CatchItemList[0] != upable &&
                         !(upable as Creature).dead)
@@ -1845,9 +1847,9 @@ namespace Mutant
                 //放到手上，一次只能一个物件
                 for (int i = 0; i < 2; i++)
                 {
-                    if (self.grasps[i] != null && self.grasps[i].grabbed == null)
+                    if (self.grasps[i] == null)
                     {
-                        self.grasps[i].grabbed = module.CatchItemList[index];
+                        self.SlugcatGrab(module.CatchItemList[index], i);
                         break;
                     }
                 }

@@ -918,6 +918,12 @@ public class Player : Creature, HUD.IOwnAHUD
         bodyMode = BodyModeIndex.Dead;
     }
 
+    /// <summary>Takes obj into the hand graspUsed.</summary>
+    public void SlugcatGrab(PhysicalObject obj, int graspUsed)
+    {
+        Grab(obj, graspUsed);
+    }
+
     /// <summary>The held object is let go and thrown: first chunk velocity (10 * direction, 1), direction = input x or flipDirection.</summary>
     public void ThrowObject(int grasp, bool eu)
     {

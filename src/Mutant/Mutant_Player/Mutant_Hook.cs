@@ -1775,7 +1775,7 @@ namespace Mutant.Mutant_Player
 						case 3:
 							self.SubtractFood(20);
 							break;
-						case 4:
+						default:
 							self.SubtractFood(24);
 							break;
 
