@@ -1,6 +1,6 @@
 /*
  * Wraps a mod-init hook so the resource loader runs once, after the game's own init. Loader
- * exceptions are swallowed, and the flag is already set, so the loader is not retried.
+ * exceptions are logged, and the flag is already set, so the loader is not retried.
  */
 using IL;
 using RWCustom;
@@ -25,9 +25,9 @@ static class Extras
                     loadResources(self);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                Debug.Log(e);
             }
         };
     }

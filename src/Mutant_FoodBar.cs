@@ -207,8 +207,8 @@ public class Mutant_FoodBar
 
     /// <summary>
     /// For Mutant, this replaces the game's sleep HUD setup entirely instead of calling orig. It
-    /// builds a 24-pip meter filled to Plugin.player1_food, and every other character gets the
-    /// original setup.
+    /// builds a 24-pip meter whose survival limit is Plugin.player1_food, the first player's food
+    /// to hibernate, and every other character gets the original setup.
     /// </summary>
     private static void HUD_InitSleepHud(On.HUD.HUD.orig_InitSleepHud orig, HUD.HUD self, Menu.SleepAndDeathScreen sleepAndDeathScreen, HUD.Map.MapData mapData, SlugcatStats charStats)
     {

@@ -76,6 +76,14 @@ public class OracleEndingTests : System.IDisposable
         return oracle;
     }
 
+    /// <summary>A co-op player who is in the game but not realized (in another region, say).</summary>
+    private static AbstractCreature AddAwayPlayer(Room room)
+    {
+        AbstractCreature away = new AbstractCreature(room.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.Slugcat), null, room.GetWorldCoordinate(new Vector2(0f, 0f)), room.game.GetNewID());
+        room.game.Players.Add(away);
+        return away;
+    }
+
     // ---- Five Pebbles ----
 
     [Fact]
@@ -230,11 +238,15 @@ public class OracleEndingTests : System.IDisposable
         Player hunter = room.AddPlayer(new Vector2(400f, 30f), SlugcatStats.Name.Red);
         NSHOracleBehaviour nsh = (NSHOracleBehaviour)AddOracle(room, true).oracleBehavior;
         Lines lines = new Lines();
+        HashSet<ShockWave> shocks = new();
+        HashSet<RedsIllnessEffect> effects = new();
         int shock = -1, ill = -1, death = -1, cured = -1;
         for (int f = 1; f < 1500 && cured < 0; f++)
         {
             Scene.Run(room.game, 1);
             lines.Look(nsh.dialogBox);
+            shocks.UnionWith(room.updateList.OfType<ShockWave>());
+            effects.UnionWith(room.updateList.OfType<RedsIllnessEffect>());
             if (shock < 0 && room.updateList.OfType<ShockWave>().Any()) shock = f;
             RedsIllnessEffect effect = room.updateList.OfType<RedsIllnessEffect>().FirstOrDefault();
             if (ill < 0 && effect != null)
@@ -252,6 +264,8 @@ public class OracleEndingTests : System.IDisposable
         Assert.True(shock > 0 && shock < ill && ill < death && death < cured);
         Assert.Equal(2, nsh.conversation.events.Count);
         Assert.False(player.dead);
+        Assert.Single(shocks);
+        Assert.Single(effects);
     }
 
     [Fact]
@@ -353,15 +367,23 @@ public class OracleEndingTests : System.IDisposable
         Creature lizard = room.AddCreature(CreatureTemplate.Type.GreenLizard, new Vector2(200f, 30f));
         Creature centipede = room.AddCreature(CreatureTemplate.Type.Centipede, new Vector2(400f, 30f));
         RoomCamera camera = room.game.cameras[0];
+        centipede.Hypothermia = 0.3f;
         Scene.Run(room.game, 1);
+        Assert.Equal(0.3f, centipede.Hypothermia);
+        centipede.Hypothermia = 0f;
         Assert.True(lizard.slatedForDeletetion);
         Assert.DoesNotContain(lizard, room.updateList);
         Assert.Contains(centipede, room.updateList);
         Assert.Empty(room.lockedShortcuts);
         Assert.Null(Mutant_GoodEndingHook.nshNarration);
 
-        // The good-end talk is over (NshMeetsTheMutant): the next frame starts the ending.
+        // The good-end talk is over (NshMeetsTheMutant): the ending waits while a co-op player is
+        // not realized, and starts on the next frame once every player is in the box.
         NSHOracleHook.FinishiedgoodengTalk1 = true;
+        AbstractCreature away = AddAwayPlayer(room);
+        Scene.Run(room.game, 1);
+        Assert.Null(Mutant_GoodEndingHook.nshNarration);
+        room.game.Players.Remove(away);
         Lines lines = new Lines();
         int shake = -1, smoke = -1, gameOver = -1;
         int[] maxStun = new int[4];

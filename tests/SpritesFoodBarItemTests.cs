@@ -85,7 +85,7 @@ public class SpritesFoodBarItemTests
                 Assert.Equal(expected.y, sprite.y, 3);
             }
         }
-        Assert.All(sprites[m.startsprite[3]..(m.startsprite[3] + 10)], s => Assert.False(s.isVisible));
+        Assert.All(sprites[m.startsprite[3]..], s => Assert.False(s.isVisible));
     }
 
     [Theory]
@@ -115,6 +115,11 @@ public class SpritesFoodBarItemTests
         Assert.Equal("Mutant_FaceA0", sprites[9].element.name);
         Assert.Equal(bodyEmpty ? "EmptyBody" : "BodyA", sprites[0].element.name);
         Assert.Equal(!bodyEmpty, sprites[1].isVisible);
+
+        m.isheadempty = false;
+        Scene.Run(player.room.game, 1, player);
+        Assert.True(sprites[13].isVisible);
+        Assert.True(sprites[12].isVisible);
     }
 
     [Fact]
@@ -159,6 +164,13 @@ public class SpritesFoodBarItemTests
     private static Player BentTail(float degrees)
     {
         Player player = Scene.NewPlayer();
+        Bend(player, degrees);
+        Scene.Run(player.room.game, 1, player);
+        return player;
+    }
+
+    private static void Bend(Player player, float degrees)
+    {
         PlayerGraphics graphics = (PlayerGraphics)player.graphicsModule;
         player.onUpdate = p =>
         {
@@ -167,8 +179,13 @@ public class SpritesFoodBarItemTests
             graphics.tail[0].pos = p.bodyChunks[1].pos + 7f * down;
             graphics.tail[1].pos = graphics.tail[0].pos + 7f * bent;
         };
-        Scene.Run(player.room.game, 1, player);
-        return player;
+    }
+
+    /// <summary>Nothing stays in the stock sprites' container but the player's own sprites: the replaced tail is taken out.</summary>
+    private static void AssertOnlyLeasedSpritesDrawn(Player player, params Player[] others)
+    {
+        var leased = others.Append(player).SelectMany(p => Leaser(p).sprites);
+        Assert.All(player.room.game.cameras[0].ReturnFContainer("Midground")._childNodes, n => Assert.Contains(n, leased));
     }
 
     private static void AssertTailUVs(TriangleMesh mesh, float shift)
@@ -194,6 +211,7 @@ public class SpritesFoodBarItemTests
         Assert.Same(m.tailmesh, Leaser(player).sprites[2]);
         Assert.Equal(Mathf.Clamp(bend, -90f, 90f), m.num, 2);
         AssertTailUVs(m.tailmesh, shift);
+        AssertOnlyLeasedSpritesDrawn(player);
     }
 
     [Fact]
@@ -207,6 +225,16 @@ public class SpritesFoodBarItemTests
             Assert.Same(tail.tailmesh, Leaser(player).sprites[2]);
             Assert.Equal(45f, tail.num, 2);
             AssertTailUVs(tail.tailmesh, 0.125f);
+            AssertOnlyLeasedSpritesDrawn(player);
+
+            // A second Mutant joins and bends the other way while the first straightens: each tail keeps its own mesh and bend.
+            Player second = player.room.AddPlayer(new Vector2(500f, 30f));
+            Bend(second, -45f);
+            Bend(player, 0f);
+            Scene.Run(player.room.game, 1, player);
+            AssertTailUVs((TriangleMesh)Leaser(player).sprites[2], 0f);
+            AssertTailUVs((TriangleMesh)Leaser(second).sprites[2], -0.125f);
+            AssertOnlyLeasedSpritesDrawn(player, second);
         }
         finally
         {

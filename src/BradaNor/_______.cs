@@ -26,9 +26,10 @@ namespace BradaNor
         public TriangleMesh tailmesh;
         /// <summary>
         /// Vertical UV offset in atlas units, ranging from minus to plus the element's UV height.
-        /// Update writes it and DrawSprites reads it.
+        /// Update writes it and each player's own copy in movelengths, which DrawSprites reads.
         /// </summary>
         public float movelength;
+        private readonly ConditionalWeakTable<PlayerGraphics, StrongBox<float>> movelengths = new();
         public float num;
 
         #endregion Fields
@@ -80,6 +81,7 @@ namespace BradaNor
                 this.tailmesh = new TriangleMesh("atlases/tail", tris, flat: false, smoothMesh: true);
                 // Slot 2 is replaced, placed behind slot 1, and the sprites are re-added to their
                 // containers so the new mesh is drawn.
+                sLeaser.sprites[2].RemoveFromContainer();
                 sLeaser.sprites[2] = this.tailmesh;
                 sLeaser.sprites[2].MoveBehindOtherNode(sLeaser.sprites[1]);
                 self.AddToContainer(sLeaser, rCam, null);
@@ -92,6 +94,8 @@ namespace BradaNor
             orig(self, sLeaser, rCam, timeStacker, camPos);
             if (self.player.slugcatStats.name.value == "Mutant")
             {
+                TriangleMesh tailmesh = (TriangleMesh)sLeaser.sprites[2];
+                float movelength = movelengths.GetOrCreateValue(self).Value;
                 // fraction is the element's UV height. With 15 vertices, repeatCount is (15-2)/2 =
                 // 6 and repeatCount2 is 7.
                 float fraction = tailAtlas._elementsByName["atlases/tail"].uvTopLeft.y - tailAtlas._elementsByName["atlases/tail"].uvBottomLeft.y; // Height
@@ -144,6 +148,7 @@ namespace BradaNor
                 UnityEngine.Vector2 v2 = (self.tail[1].pos - self.tail[0].pos).normalized;
                 num = UnityEngine.Mathf.Clamp(UnityEngine.Vector2.SignedAngle(v, v2), -90f, 90f);
                 movelength = num * (fraction / 90f);
+                movelengths.GetOrCreateValue(self).Value = movelength;
             }
         }
         #endregion

@@ -126,9 +126,11 @@ namespace Mutant
             data[1] = xvariabel;
             data[2] = xsub_variabel;
             data[3] = xindex;
+            byte[] teks = encoding.GetBytes(xdata);
+            jumlah = (byte)Math.Min(teks.Length, 32);
             data[4] = jumlah;
 
-            encoding.GetBytes(xdata, 0, jumlah, data, 5);
+            Array.Copy(teks, 0, data, 5, jumlah);
 
             xport.Write(data, 0, 37);
         }
@@ -170,6 +172,11 @@ namespace Mutant
 
         private void Kirim(object sender, RoutedEventArgs e)
         {
+            if (combo_port.SelectedItem == null)
+            {
+                MessageBox.Show("Port belum dipilih");
+                return;
+            }
             using (SerialPort port = new SerialPort(combo_port.SelectedItem.ToString()))
             {
                 port.BaudRate = 115200;
@@ -312,6 +319,11 @@ namespace Mutant
 
                 throw;
             }
+            if (combo_port.SelectedItem == null)
+            {
+                MessageBox.Show("Port belum dipilih");
+                return;
+            }
             
             using (SerialPort port = new SerialPort(combo_port.SelectedItem.ToString()))
             {
@@ -320,6 +332,7 @@ namespace Mutant
 
                 port.Parity = Parity.None;
                 port.StopBits = StopBits.One;
+                port.ReadTimeout = 500;
 
                 try
                 {
@@ -333,57 +346,65 @@ namespace Mutant
 
 
 
-                setingan.IdPanel = baca_seting_string(port, (byte)variabel.IdPanel).TrimEnd('\0');
-                setingan.Site = baca_seting_string(port, (byte)variabel.Site).TrimEnd('\0');
-                setingan.KontakPerson = baca_seting_string(port, (byte)variabel.KontakPerson).TrimEnd('\0');
-                setingan.KontakTelp = baca_seting_string(port, (byte)variabel.KontakTelp).TrimEnd('\0');
-                setingan.IdSite = baca_seting_string(port, (byte)variabel.IdSite).TrimEnd('\0');
-                setingan.IdDistrik = baca_seting_string(port, (byte)variabel.IdDistrik).TrimEnd('\0');
-                setingan.KodeAset = baca_seting_string(port, (byte)variabel.KodeAset).TrimEnd('\0');
-                setingan.KodeAkuntansi = baca_seting_string(port, (byte)variabel.KodeAkuntansi).TrimEnd('\0');
-
-                for (int i = 0; i < 16; i++)
+                try
                 {
-                    setingan.NamaZona[i] = baca_seting_string_array(port, (byte)variabel.NamaZona, (byte)i).TrimEnd('\0');
-                    setingan.NamaSupervisory[i] = baca_seting_string_array(port, (byte)variabel.NamaSupervisory, (byte)i).TrimEnd('\0');
-                    setingan.JenisInput[i] = baca_seting_int_array(port, (byte)variabel.JenisInput, (byte)i);
-                    setingan.AmbangBatas[i] = baca_seting_ambangbatas_array(port, (byte)variabel.AmbangBatas, (byte)i);
-                }
-                for (int i = 0; i < 32; i++)
-                {
-                    setingan.Aktuator[i] = baca_seting_string_array(port, (byte)variabel.Aktuator, (byte)i).TrimEnd('\0');
-                }
+                    setingan.IdPanel = baca_seting_string(port, (byte)variabel.IdPanel).TrimEnd('\0');
+                    setingan.Site = baca_seting_string(port, (byte)variabel.Site).TrimEnd('\0');
+                    setingan.KontakPerson = baca_seting_string(port, (byte)variabel.KontakPerson).TrimEnd('\0');
+                    setingan.KontakTelp = baca_seting_string(port, (byte)variabel.KontakTelp).TrimEnd('\0');
+                    setingan.IdSite = baca_seting_string(port, (byte)variabel.IdSite).TrimEnd('\0');
+                    setingan.IdDistrik = baca_seting_string(port, (byte)variabel.IdDistrik).TrimEnd('\0');
+                    setingan.KodeAset = baca_seting_string(port, (byte)variabel.KodeAset).TrimEnd('\0');
+                    setingan.KodeAkuntansi = baca_seting_string(port, (byte)variabel.KodeAkuntansi).TrimEnd('\0');
 
-                setingan.JumlahProses = baca_seting_int(port, (byte)variabel.JumlahProses);
-                setingan.AktifkanIOT = baca_seting_bool(port, (byte)variabel.AktifkanIOT,0,0,0);
-
-                setingan.ExtendedDisplay = (byte)baca_seting_int(port, (byte)variabel.ExtendedDisplay);
-                setingan.LoraAddress = (byte)baca_seting_int(port, (byte)variabel.LoraAddress);
-                setingan.LoraChannel = (byte)baca_seting_int(port, (byte)variabel.LoraChannel);
-
-                setingan.SSID = baca_seting_string(port, (byte)variabel.SSID).TrimEnd('\0');
-                setingan.PasswordWifi = baca_seting_string(port, (byte)variabel.PasswordWifi).TrimEnd('\0');
-                setingan.BrokerMQTT = baca_seting_string(port, (byte)variabel.BrokerMQTT).TrimEnd('\0');
-                setingan.UserMQTT = baca_seting_string(port, (byte)variabel.UserMQTT).TrimEnd('\0');
-                setingan.PasswordMQTT = baca_seting_string(port, (byte)variabel.PasswordMQTT).TrimEnd('\0');
-
-                setingan.Proses = new SettingProses[setingan.JumlahProses];
-                for (int i = 0; i < setingan.JumlahProses; i++)
-                {
-                    setingan.Proses[i] = new SettingProses();
-                    setingan.Proses[i].Input = new bool[16];
-                    for(int j = 0; j < 16;j++)
+                    for (int i = 0; i < 16; i++)
                     {
-                        setingan.Proses[i].Input[j] = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_Input, (byte)i, (byte)j);
+                        setingan.NamaZona[i] = baca_seting_string_array(port, (byte)variabel.NamaZona, (byte)i).TrimEnd('\0');
+                        setingan.NamaSupervisory[i] = baca_seting_string_array(port, (byte)variabel.NamaSupervisory, (byte)i).TrimEnd('\0');
+                        setingan.JenisInput[i] = baca_seting_int_array(port, (byte)variabel.JenisInput, (byte)i);
+                        setingan.AmbangBatas[i] = baca_seting_ambangbatas_array(port, (byte)variabel.AmbangBatas, (byte)i);
                     }
-                    setingan.Proses[i].DelayRilis = baca_seting_int_array(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_DelayRilis, (byte)i, (byte)0);
-                    setingan.Proses[i].DetectorOrSupervisory = baca_seting_bool(port, (byte)variabel.Proses,(byte)sub_variabel.Proses_DetectorOrSupervisory, (byte)i,0);
-                    setingan.Proses[i].RelasiInput = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_RelasiInput, (byte)i, 0);
-                    setingan.Proses[i].Output = new bool[32];
-                    for (int j = 0; j < 32; j++)
+                    for (int i = 0; i < 32; i++)
                     {
-                        setingan.Proses[i].Output[j] = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_Output, (byte)i, (byte)j);
+                        setingan.Aktuator[i] = baca_seting_string_array(port, (byte)variabel.Aktuator, (byte)i).TrimEnd('\0');
                     }
+
+                    setingan.JumlahProses = baca_seting_int(port, (byte)variabel.JumlahProses);
+                    setingan.AktifkanIOT = baca_seting_bool(port, (byte)variabel.AktifkanIOT,0,0,0);
+
+                    setingan.ExtendedDisplay = (byte)baca_seting_int(port, (byte)variabel.ExtendedDisplay);
+                    setingan.LoraAddress = (byte)baca_seting_int(port, (byte)variabel.LoraAddress);
+                    setingan.LoraChannel = (byte)baca_seting_int(port, (byte)variabel.LoraChannel);
+
+                    setingan.SSID = baca_seting_string(port, (byte)variabel.SSID).TrimEnd('\0');
+                    setingan.PasswordWifi = baca_seting_string(port, (byte)variabel.PasswordWifi).TrimEnd('\0');
+                    setingan.BrokerMQTT = baca_seting_string(port, (byte)variabel.BrokerMQTT).TrimEnd('\0');
+                    setingan.UserMQTT = baca_seting_string(port, (byte)variabel.UserMQTT).TrimEnd('\0');
+                    setingan.PasswordMQTT = baca_seting_string(port, (byte)variabel.PasswordMQTT).TrimEnd('\0');
+
+                    setingan.Proses = new SettingProses[setingan.JumlahProses];
+                    for (int i = 0; i < setingan.JumlahProses; i++)
+                    {
+                        setingan.Proses[i] = new SettingProses();
+                        setingan.Proses[i].Input = new bool[16];
+                        for(int j = 0; j < 16;j++)
+                        {
+                            setingan.Proses[i].Input[j] = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_Input, (byte)i, (byte)j);
+                        }
+                        setingan.Proses[i].DelayRilis = baca_seting_int_array(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_DelayRilis, (byte)i, (byte)0);
+                        setingan.Proses[i].DetectorOrSupervisory = baca_seting_bool(port, (byte)variabel.Proses,(byte)sub_variabel.Proses_DetectorOrSupervisory, (byte)i,0);
+                        setingan.Proses[i].RelasiInput = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_RelasiInput, (byte)i, 0);
+                        setingan.Proses[i].Output = new bool[32];
+                        for (int j = 0; j < 32; j++)
+                        {
+                            setingan.Proses[i].Output[j] = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_Output, (byte)i, (byte)j);
+                        }
+                    }
+                }
+                catch (TimeoutException)
+                {
+                    MessageBox.Show("Panel tidak menjawab");
+                    return;
                 }
             }
             
@@ -679,6 +700,14 @@ namespace Mutant
                 return null;
             }
 
+            foreach (TextBox ab in new TextBox[] { txt_ab1, txt_ab2, txt_ab3, txt_ab4, txt_ab5, txt_ab6, txt_ab7, txt_ab8, txt_ab9, txt_ab10, txt_ab11, txt_ab12, txt_ab13, txt_ab14, txt_ab15, txt_ab16 })
+            {
+                if (!int.TryParse(ab.Text, out _))
+                {
+                    MessageBox.Show("Ambang batas harus angka");
+                    return null;
+                }
+            }
 
             Setingan setingan = new Setingan();
 

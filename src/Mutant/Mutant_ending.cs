@@ -112,7 +112,7 @@ namespace Mutant
 
                     foreach (AbstractCreature item in self.room.world.game.Players)
                     {
-                        if ((item.realizedCreature as Player).room.abstractRoom.name != "NSH_BOX02")
+                        if ((item.realizedCreature as Player)?.room?.abstractRoom.name != "NSH_BOX02")
                         {
                             shouldTalkGoodEnding = false;
                             break;
@@ -220,7 +220,7 @@ namespace Mutant
                     self.Stun(100);
                 }
             }
-            else
+            else if (beginggoodendingTalk)
             {
                 self.Hypothermia = 0f;
             }

@@ -112,7 +112,7 @@ namespace Mutant
                     }
                     else
                     {
-                        if (-57.5f + index / (float)(Legnumber - 1) * 115f >= 0)
+                        if (-57.5f + (index - 100) / (float)(Legnumber - 1) * 115f >= 0)
                         {
                             return (self.graphicsModule as PlayerGraphics).head.pos + Vector2.down * 20 + 1f * Custom.DegToVec(-45f + (index - 100) / (float)(Legnumber - 1) * 115f);
                         }
@@ -373,7 +373,7 @@ namespace Mutant
 
             return (self.graphicsModule as PlayerGraphics).head.pos +
                  self.firstChunk.vel +
-                 list[Random.Range(0, list.Count - 1)];
+                 list[Random.Range(0, list.Count)];
         }
 
         //获取玩家附近最近的攻击目标，如果没有返回null
@@ -779,7 +779,7 @@ namespace Mutant
                                         (module.CatchItemList[index] as JokeRifle).ReloadRifle(physicalObject);
                                         ReleaseToLeg(self, _index);
                                         physicalObject.Destroy();
-                                        return;
+                                        break;
                                     }
                                 }
                             }
@@ -1831,7 +1831,7 @@ namespace Mutant
 
             for (int i = 0; i < 100; i++)
             {
-                ReleaseToLeg(self, i);
+                if (module.CatchItemList[i] != null) ReleaseToLeg(self, i);
             }
         }
 

@@ -313,8 +313,8 @@ namespace Mutant
         }
         /// <summary>
         /// Follows the same routing as GetHeartLevel. In a story session, a missing record is first
-        /// created with Legnumber from the initial setting and HeartLevel 0 and then stored, and
-        /// the level is assigned afterwards on that same object. Outside story sessions the level
+        /// created with Legnumber from the initial setting and HeartLevel 0 and then stored; the
+        /// level is then assigned and the record stored again. Outside story sessions the level
         /// goes to the module's HeartLevel, which needs a registered module.
         /// </summary>
         public static void SetHeartLevel(Player self, int level)
@@ -332,6 +332,7 @@ namespace Mutant
                     n.Set("mutant" + self.playerState.playerNumber, Data);
                 }
                 Data.HeartLevel = level;
+                n.Set("mutant" + self.playerState.playerNumber, Data);
             }
             else
             {

@@ -86,7 +86,9 @@ namespace Mutant
 
 		public int get_delay()
 		{
-			return int.Parse(txt_delay.Text);
+			int nilai;
+			int.TryParse(txt_delay.Text, out nilai);
+			return nilai;
 		}
 
 		public void set_delay(int nilai)

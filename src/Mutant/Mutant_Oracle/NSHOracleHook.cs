@@ -144,8 +144,8 @@ namespace Mutant.Mutant_Oracle
                 {
                     sub = new NSHOracleMeetMutant(self);
                     subField.SetValue(self, sub);
+                    self.allSubBehaviors.Add(sub);
                 }
-                self.allSubBehaviors.Add(sub);
                 sub.Activate(self.action, nextAction);
                 self.currSubBehavior.Deactivate();
                 self.currSubBehavior = sub;
@@ -179,6 +179,8 @@ namespace Mutant.Mutant_Oracle
             public int goodendingcounter = 0;
 
             int BadEndCounter=0;
+            bool shockwaveadded = false;
+            bool illnessadded = false;
 
             public NSHOracleMeetMutant(NSHOracleBehaviour owner) : base(owner)
             {
@@ -200,7 +202,7 @@ namespace Mutant.Mutant_Oracle
                             bool hasalive = false;
                             foreach (AbstractCreature absplayer in oracle.room.world.game.Players)                          
                             {
-                                if ((absplayer.realizedCreature as Player).slugcatStats.name == SlugcatStats.Name.Red)
+                                if ((absplayer.realizedCreature as Player)?.slugcatStats.name == SlugcatStats.Name.Red)
                                 {
 
                                     if ((absplayer.realizedCreature as Player).dead)
@@ -285,16 +287,18 @@ namespace Mutant.Mutant_Oracle
                 {
                     if (begin) KillPlayerUpdate();
 
-                    if (owner.conversation.events.Count == 10)
+                    if (owner.conversation?.events.Count == 10 && !shockwaveadded)
                     {
+                        shockwaveadded = true;
                         oracle.room.AddObject(new ShockWave(oracle.firstChunk.pos, 1000, 1000, 5, false));
                     }
-                    if (owner.conversation.events.Count == 9)
+                    if (owner.conversation?.events.Count == 9 && !illnessadded)
                     {
+                        illnessadded = true;
                         Player player = null;
                         foreach (AbstractCreature absplayer in oracle.room.world.game.Players)
                         {
-                            if ((absplayer.realizedCreature as Player).slugcatStats.name == SlugcatStats.Name.Red)
+                            if ((absplayer.realizedCreature as Player)?.slugcatStats.name == SlugcatStats.Name.Red)
                             {
                                 player = absplayer.realizedCreature as Player;
                                 break;
@@ -310,7 +314,7 @@ namespace Mutant.Mutant_Oracle
 
                     }
 
-                    if(owner.conversation.events.Count == 2)
+                    if(owner.conversation?.events.Count == 2)
                     {
                         begin = true;
                     }
@@ -319,11 +323,11 @@ namespace Mutant.Mutant_Oracle
                 }
                 else if (action == MutantCustomAction.MeetMutant_Talk4)
                 {
-                    if (owner.conversation.events.Count == 0)
+                    if (owner.conversation?.events.Count == 0)
                     {
                         foreach (AbstractCreature absplayer in oracle.room.world.game.Players)
                         {
-                            if ((absplayer.realizedCreature as Player).room != null && (absplayer.realizedCreature as Player).room.game.IsStorySession)
+                            if ((absplayer.realizedCreature as Player)?.room != null && (absplayer.realizedCreature as Player).room.game.IsStorySession)
                             {
                                 StoryGameSession storycurrentGameSession = (absplayer.realizedCreature as Player).room.game.GetStorySession;
                                 var slugBaseData = storycurrentGameSession.saveState.miscWorldSaveData.GetSlugBaseData();
@@ -375,7 +379,7 @@ namespace Mutant.Mutant_Oracle
                         FinishiedgoodengTalk1 = true;
                     }
                 }
-                else if ((action == MutantCustomAction.MeetMutant_Talk0 || action == MutantCustomAction.MeetMutant_WithHunter || action == MutantCustomAction.MeetMutant_WithAliveHunter || 
+                if ((action == MutantCustomAction.MeetMutant_Talk0 || action == MutantCustomAction.MeetMutant_WithHunter || action == MutantCustomAction.MeetMutant_WithAliveHunter || 
                     action == MutantCustomAction.MeetMutant_Talk1 || action == MutantCustomAction.MeetMutant_Talk2 || action == MutantCustomAction.MeetMutant_Talk3 || action == MutantCustomAction.MeetMutant_Talk4) 
                     && owner.conversation != null && owner.conversation.slatedForDeletion)
                 {
@@ -470,7 +474,7 @@ namespace Mutant.Mutant_Oracle
                 int heartnumber = 0;
                 foreach (AbstractCreature absplayer in conv.owner.oracle.room.world.game.Players)
                 {
-                    if (PlayerModuleManager.PlayerModules.TryGetValue(absplayer.realizedCreature as Player, out var playermoudle))
+                    if (absplayer.realizedCreature is Player && PlayerModuleManager.PlayerModules.TryGetValue(absplayer.realizedCreature as Player, out var playermoudle))
                     {
                         if (Plugin.GetHeartLevel(absplayer.realizedCreature as Player) == 1)
                         {
@@ -644,12 +648,13 @@ namespace Mutant.Mutant_Oracle
                 Player player = null;
                 foreach (AbstractCreature absplayer in oracle.room.world.game.Players)
                 {
-                    if ((absplayer.realizedCreature as Player).slugcatStats.name == SlugcatStats.Name.Red)
+                    if ((absplayer.realizedCreature as Player)?.slugcatStats.name == SlugcatStats.Name.Red)
                     {
                         player = absplayer.realizedCreature as Player;
                         break;
                     }
                 }
+                if (player == null) return;
                 if ((!player.dead || owner.killFac > 0.5f) && player.room == oracle.room)
                 {
                     owner.killFac += 0.025f;
@@ -742,14 +747,14 @@ namespace Mutant.Mutant_Oracle
                         {
                             oracle.room.AddObject(new Spark(player.mainBodyChunk.pos, Custom.RNV() * UnityEngine.Random.value * 40f, new Color(1f, 1f, 1f), null, 30, 120));
                             oracle.room.AddObject(new Spark(player.mainBodyChunk.pos, Custom.RNV() * UnityEngine.Random.value * 40f, PlayerGraphics.JollyColor(player.playerState.playerNumber, 0), null, 30, 120));
-                            if (player.slugcatStats.name.value == "Mutant")
-                            {
+                        }
+                        if (player.slugcatStats.name.value == "Mutant")
+                        {
 
-                                PlayerModuleManager.PlayerModules.TryGetValue(player, out var moudle);
+                            PlayerModuleManager.PlayerModules.TryGetValue(player, out var moudle);
 
-                                Mutant_Hook.ReduceLeg(player, -1);
-                                moudle.isheadempty = true;
-                            }
+                            Mutant_Hook.ReduceLeg(player, -1);
+                            moudle.isheadempty = true;
                         }
                     }
                     oracle.room.PlaySound(SoundID.SS_AI_Give_The_Mark_Boom, 0, 1, 1);

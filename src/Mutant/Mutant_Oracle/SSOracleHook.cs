@@ -119,8 +119,8 @@ namespace Mutant.Mutant_Oracle
                     if (sub == null)
                     {
                         sub = new SSOracleMeetMutant(self);
+                        self.allSubBehaviors.Add(sub);
                     }
-                    self.allSubBehaviors.Add(sub);
                     // The new sub-behavior is activated before the old one is deactivated and
                     // replaced. Because action was assigned above, Activate receives MeetMutant as
                     // both arguments.

@@ -273,6 +273,8 @@ namespace Mutant.Mutant_Player
                     sLeaser.sprites[playerModule.whiskersprite - 4].SetPosition(vector4);
                     sLeaser.sprites[playerModule.whiskersprite - 4].rotation = sLeaser.sprites[0].rotation;
                     sLeaser.sprites[playerModule.whiskersprite - 4].color = GetPatternColor(self.owner as Player);
+                    sLeaser.sprites[playerModule.whiskersprite - 3].isVisible = true;
+                    sLeaser.sprites[playerModule.whiskersprite - 4].isVisible = true;
 
 
 
@@ -286,9 +288,9 @@ namespace Mutant.Mutant_Player
                 int TotalTentacle=4;
                 if (playerModule.Plugin.ManyTentacles) TotalTentacle = 100;
 
-                for (int j = 0; j < TotalTentacle; j++)
+                for (int j = 0; j < 100; j++)
                 {
-                    if (j < tentaclenumber)
+                    if (j < tentaclenumber && j < TotalTentacle)
                     {
                         for (int i = 0; i < playerModule.LegLong - 1; i++)
                         {

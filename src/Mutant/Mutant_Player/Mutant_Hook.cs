@@ -1806,6 +1806,7 @@ namespace Mutant.Mutant_Player
 
                     savedata.Legnumber -= number;
                 }
+                miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
 				if(savedata.Legnumber < 1)
 				{
 					PlayerLonglegs.Get(self).ReleaseToLeg(self, 0);
@@ -1891,6 +1892,7 @@ namespace Mutant.Mutant_Player
 			new TriangleMesh.Triangle(12, 13, 14)
 				};
 				mod.tailmesh = new TriangleMesh("atlases/tail", tris, false, true);
+				sLeaser.sprites[2].RemoveFromContainer();
 				sLeaser.sprites[2] = mod.tailmesh;
 				sLeaser.sprites[2].MoveBehindOtherNode(sLeaser.sprites[1]);
 				self.AddToContainer(sLeaser,rCam ,null);
