@@ -117,18 +117,18 @@ namespace BradaNor
                     // quarters. Both shift by a quarter of movelength, which at a full 90° bend is
                     // a quarter of the element height.
                     v.y = UnityEngine.Mathf.Lerp(tailAtlas._elementsByName["atlases/tail"].uvBottomLeft.y + 0.25f * fraction, tailAtlas._elementsByName["atlases/tail"].uvBottomLeft.y + 0.75f * fraction, pair ? 0f : 1f) + 0.25f * movelength;
-                    float num6, num7;
+                    float index, span;
                     if (pair)
                     {
-                        num6 = j;
-                        num7 = 2f * repeatCount2;
+                        index = j;
+                        span = 2f * repeatCount2;
                     }
                     else
                     {
-                        num6 = j - 1;
-                        num7 = 2f * repeatCount;
+                        index = j - 1;
+                        span = 2f * repeatCount;
                     }
-                    vert = num6 / num7;
+                    vert = index / span;
 
                     tailmesh.UVvertices[j] = v;
                 }
