@@ -87,7 +87,7 @@ public class Mutant_FoodBar
         if (self.characterStats.name.value == "Mutant")
         {
 
-            int i;
+            int requirement;
             // Reads the SlugBase data kept in this save state's per-world misc save data.
             var saveData = SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(self.saveState.miscWorldSaveData);
             // On a miss the out value may be null, so a fresh record starts at
@@ -101,18 +101,17 @@ public class Mutant_FoodBar
             }
             // The same record is kept in the progression's data, where the continue page reads it.
             SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(game.rainWorld.progression.miscProgressionData).Set("mutant" + 0, mutantData);
-            var num = mutantData.Legnumber;
             // For example, Legnumber 2 gives 12, so the player needs 12 pips to hibernate.
             // Negative values and values above 3 all fall to 20.
-            switch (num)
+            switch (mutantData.Legnumber)
             {
-                case 0: i = 5; break;
-                case 1: i = 8; break;
-                case 2: i = 12; break;
-                case 3: i = 16; break;
-                default: i = 20; break;
+                case 0: requirement = 5; break;
+                case 1: requirement = 8; break;
+                case 2: requirement = 12; break;
+                case 3: requirement = 16; break;
+                default: requirement = 20; break;
             }
-            self.characterStats.foodToHibernate = i;
+            self.characterStats.foodToHibernate = requirement;
         }
     }
 
@@ -125,7 +124,6 @@ public class Mutant_FoodBar
         orig(self, menu, owner, pageIndex, slugcatNumber);
         if (slugcatNumber.value == "Mutant")
         {
-            int a = 0;
             // This reads the progression-wide misc data, where the session hook keeps the story's
             // record, and seeds a missing record the same way as the session hook.
             var saveData = SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(self.menu.manager.rainWorld.progression.miscProgressionData);
@@ -135,21 +133,19 @@ public class Mutant_FoodBar
                 mutantData.Legnumber = Mutant.Plugin.initalLegnumber;
                 saveData.Set("mutant" + 0, mutantData);
             }
-            var num = mutantData.Legnumber;
-            a = num;
-            int b = 5;
-            switch (a)
+            int requirement = 5;
+            switch (mutantData.Legnumber)
             {
-                case 0: b = 5; break;
-                case 1: b = 8; break;
-                case 2: b = 12; break;
-                case 3: b = 16; break;
-                default: b = 20; break;
+                case 0: requirement = 5; break;
+                case 1: requirement = 8; break;
+                case 2: requirement = 12; break;
+                case 3: requirement = 16; break;
+                default: requirement = 20; break;
             }
             // survivalLimit is assigned before the colour loop because the tier checks read it;
             // MoveSurvivalLimit is then given the same pip count.
-            self.hud.foodMeter.survivalLimit = b;
-            self.hud.foodMeter.MoveSurvivalLimit(b, false);
+            self.hud.foodMeter.survivalLimit = requirement;
+            self.hud.foodMeter.MoveSurvivalLimit(requirement, false);
             // Pips 0–7 are always white. Each later group of four takes its tint only if
             // survivalLimit reaches the group's first index, and is dark grey otherwise. With
             // survivalLimit 8, pips 0–7 are white, 8–11 light pink and 12–23 grey. With 16, pips

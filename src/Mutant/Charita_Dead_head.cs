@@ -80,7 +80,7 @@ namespace Mutant
         public void InitiateSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
         {
             sLeaser.sprites = new FSprite[1];
-            sLeaser.sprites[0] = new FSprite("DeadHead0", true); ;
+            sLeaser.sprites[0] = new FSprite("DeadHead0", true);
             AddToContainer(sLeaser, rCam, null);
         }
 
@@ -114,11 +114,11 @@ namespace Mutant
 
             sLeaser.sprites[0].color = color;
         }
-        public void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
+        public void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer)
         {
-            if (newContatiner == null) newContatiner = rCam.ReturnFContainer("Items");
+            if (newContainer == null) newContainer = rCam.ReturnFContainer("Items");
             for (int i = 0; i < sLeaser.sprites.Length; i++) sLeaser.sprites[i].RemoveFromContainer();
-            newContatiner.AddChild(sLeaser.sprites[0]);
+            newContainer.AddChild(sLeaser.sprites[0]);
         }
 
         public void BitByPlayer(Creature.Grasp grasp, bool eu)
@@ -181,10 +181,10 @@ namespace Mutant
 
         public override AbstractPhysicalObject Parse(World world, EntitySaveData saveData, SandboxUnlock? unlock)
         {
-            string[] onPlayerSaveData_ = saveData.CustomData.Split(';');
-            if (onPlayerSaveData_.Length < 4)
+            string[] fields = saveData.CustomData.Split(';');
+            if (fields.Length < 4)
             {
-                onPlayerSaveData_ = new string[5];
+                fields = new string[5];
             }
            
 
@@ -192,10 +192,10 @@ namespace Mutant
 
             {
              
-                hue = float.TryParse(onPlayerSaveData_[0], out float f) ? f : 0,
-                saturation = float.TryParse(onPlayerSaveData_[1], out float g) ? g : 1,
-                scaleX = float.TryParse(onPlayerSaveData_[2], out float i) ? i : 1,
-                scaleY = float.TryParse(onPlayerSaveData_[3], out float k) ? k : 1
+                hue = float.TryParse(fields[0], out float f) ? f : 0,
+                saturation = float.TryParse(fields[1], out float g) ? g : 1,
+                scaleX = float.TryParse(fields[2], out float i) ? i : 1,
+                scaleY = float.TryParse(fields[3], out float k) ? k : 1
 
             };
 

@@ -46,7 +46,6 @@ namespace Mutant
                 Plugin.MutantCustomSubBehaviourID.RegisterValues();
                 Mutant.Mutant_Dream.DreamID.RegisterValues();
             }
-            ;
         }
 
         public static void UnregisterAllEnumExtensions()

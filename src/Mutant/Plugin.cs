@@ -102,31 +102,30 @@ namespace Mutant
             if (player.playerState.playerNumber == 0) OriginalPlayer = player;
             if (player is not null && player.slugcatStats.name.value == "Mutant")
             {
-                bool b = PlayerModuleManager.PlayerModules.TryGetValue(player, out var playerModule);
-                if (b)
+                if (PlayerModuleManager.PlayerModules.TryGetValue(player, out var playerModule))
                 {
                     if (playerModule.headLevel == 2)
                     {
-                        // nsh becomes true at the first RedsIllnessEffect found, and the loop
+                        // found becomes true at the first RedsIllnessEffect, and the loop
                         // stops there.
-                        bool nsh = false;
+                        bool found = false;
                         foreach (var o in player.room.updateList)
                         {
 
                             if (o is RedsIllnessEffect)
                             {
-                                nsh = true;
+                                found = true;
                                 break;
                             }
 
 
                         }
-                        if (!nsh)
+                        if (!found)
                         {
                             // Raised only on the path where a new effect is actually added.
                             PlayerHooks.setRedsIllness = true;
-                            RedsIllnessEffect bat = new(player, player.room);
-                            player.room.AddObject(bat);
+                            RedsIllnessEffect effect = new(player, player.room);
+                            player.room.AddObject(effect);
                         }
 
                     }
@@ -177,7 +176,7 @@ namespace Mutant
             }
         }
         public static List<UpdatableAndDeletable> PausedObject = new List<UpdatableAndDeletable>();
-        private void PasuedObject(On.PhysicalObject.orig_Update orig, PhysicalObject self, bool eu)
+        private void PhysicalObject_Update(On.PhysicalObject.orig_Update orig, PhysicalObject self, bool eu)
         {
             if (PausedObject.Contains(self) && self.grabbedBy.Count > 0) PausedObject.Remove(self);
 
@@ -241,23 +240,23 @@ namespace Mutant
                 PlayerModuleManager.PlayerModules.Add(self, new PlayerModuleManager.PlayerModule(self));
                 // The TryGetValue straight after Add always finds the entry, so playerModule is
                 // non-null below.
-                bool b = PlayerModuleManager.PlayerModules.TryGetValue(self, out var playerModule);
+                PlayerModuleManager.PlayerModules.TryGetValue(self, out var playerModule);
                 playerModule.Plugin = this;
                 // Save data is touched only when the player is already in a room of a story
                 // session; otherwise headLevel stays at its default of 1.
                 if (self.room != null && self.room.game.IsStorySession)
                 {
                     StoryGameSession storyGame = self.room.game.GetStorySession;
-                    SlugBaseSaveData n = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
+                    SlugBaseSaveData saveData = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
                     // The key is "mutant" plus the player number, so player 0 uses "mutant0". A
                     // failed TryGet leaves Data at its default, hence the null check. The fresh
                     // record gets Legnumber from the initial tentacle setting and is stored, while
                     // HeartLevel stays 0 and readyforending stays false.
-                    if (!n.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
+                    if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
                     {
                         if (Data == null) Data = new MuatantSvaeData();
                         Data.Legnumber = initalLegnumber;
-                        n.Set("mutant" + self.playerState.playerNumber, Data);
+                        saveData.Set("mutant" + self.playerState.playerNumber, Data);
                     }
                     // Stage 2 needs the ending flag and any heart level except 1. For example,
                     // readyforending true with HeartLevel 0 gives stage 2, with HeartLevel 1 it
@@ -296,13 +295,13 @@ namespace Mutant
             {
 
                 StoryGameSession storyGame = self.room.game.GetStorySession;
-                SlugBaseSaveData n = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
-                if (!n.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
+                SlugBaseSaveData saveData = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
+                if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
                 {
                     if (Data == null) Data = new MuatantSvaeData();
                     Data.Legnumber = initalLegnumber;
                     Data.HeartLevel = 0;
-                    n.Set("mutant" + self.playerState.playerNumber, Data);
+                    saveData.Set("mutant" + self.playerState.playerNumber, Data);
                 }
                 return Data.HeartLevel;
             }
@@ -323,16 +322,16 @@ namespace Mutant
             if (self.room != null && self.room.game.IsStorySession)
             {
                 StoryGameSession storyGame = self.room.game.GetStorySession;
-                SlugBaseSaveData n = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
-                if (!n.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
+                SlugBaseSaveData saveData = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
+                if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
                 {
                     if (Data == null) Data = new MuatantSvaeData();
                     Data.Legnumber = initalLegnumber;
                     Data.HeartLevel = 0;
-                    n.Set("mutant" + self.playerState.playerNumber, Data);
+                    saveData.Set("mutant" + self.playerState.playerNumber, Data);
                 }
                 Data.HeartLevel = level;
-                n.Set("mutant" + self.playerState.playerNumber, Data);
+                saveData.Set("mutant" + self.playerState.playerNumber, Data);
             }
             else
             {

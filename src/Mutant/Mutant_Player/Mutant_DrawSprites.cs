@@ -37,9 +37,9 @@ namespace Mutant.Mutant_Player
             atlas = Futile.atlasManager.LoadAtlas("atlases/Mutant/faceleft");
             atlas = Futile.atlasManager.LoadAtlas("atlases/Mutant/faceright");
         }
-        private static void AddSprites(On.PlayerGraphics.orig_AddToContainer orig, PlayerGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
+        private static void AddSprites(On.PlayerGraphics.orig_AddToContainer orig, PlayerGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer)
         {
-            orig(self, sLeaser, rCam, newContatiner);
+            orig(self, sLeaser, rCam, newContainer);
             if (self.player.slugcatStats.name.value == "Mutant")
             {
                 PlayerModuleManager.PlayerModule playerModule;
@@ -131,20 +131,19 @@ namespace Mutant.Mutant_Player
                 }
                 if (playerModule.headLevel == 2)
                 {
-                    bool flag = false;
+                    bool found = false;
                     foreach (UpdatableAndDeletable updatableAndDeletable in self.owner.room.updateList)
                     {
-                        bool flag2 = updatableAndDeletable is global::HunterExpansion.CustomEffects.RedsIllnessEffect;
-                        if (flag2)
+                        if (updatableAndDeletable is RedsIllnessEffect)
                         {
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!found)
                     {
                         PlayerHooks.setRedsIllness = true;
-                        global::HunterExpansion.CustomEffects.RedsIllnessEffect effect = new global::HunterExpansion.CustomEffects.RedsIllnessEffect(self.owner as Player, self.owner.room);
+                        RedsIllnessEffect effect = new RedsIllnessEffect(self.owner as Player, self.owner.room);
                         self.owner.room.AddObject(effect);
                     }
                 }
@@ -176,9 +175,9 @@ namespace Mutant.Mutant_Player
                 {
                     tentaclenumber = playerModule.Legnumber;
                 }
-                bool flag3 = sLeaser.sprites[9].element.name.Contains("Right");
+                bool facesRight = sLeaser.sprites[9].element.name.Contains("Right");
                 sLeaser.sprites[9].element = Futile.atlasManager.GetElementWithName("Mutant_" + sLeaser.sprites[9].element.name);
-                if (flag3)
+                if (facesRight)
                 {
                     sLeaser.sprites[9].scaleX = -1f;
                 }
@@ -211,9 +210,9 @@ namespace Mutant.Mutant_Player
                     sLeaser.sprites[playerModule.whiskersprite - 1].element = Futile.atlasManager.GetElementWithName("Mutant_Heart");
                     sLeaser.sprites[playerModule.whiskersprite - 1].isVisible = true;
                     sLeaser.sprites[playerModule.whiskersprite - 2].isVisible = false;
-                    Vector2 vector3 = sLeaser.sprites[0].GetPosition();
-                    vector3 -= 12f * Custom.DegToVec(sLeaser.sprites[0].rotation);
-                    sLeaser.sprites[playerModule.whiskersprite - 1].SetPosition(vector3);
+                    Vector2 heartPos = sLeaser.sprites[0].GetPosition();
+                    heartPos -= 12f * Custom.DegToVec(sLeaser.sprites[0].rotation);
+                    sLeaser.sprites[playerModule.whiskersprite - 1].SetPosition(heartPos);
                     sLeaser.sprites[playerModule.whiskersprite - 1].rotation = sLeaser.sprites[0].rotation;
                     sLeaser.sprites[playerModule.whiskersprite - 1].color = GetPlayerColor(self.owner as Player, 0);
                     sLeaser.sprites[playerModule.whiskersprite - 1].scale = 1f;
@@ -223,13 +222,13 @@ namespace Mutant.Mutant_Player
                     sLeaser.sprites[playerModule.whiskersprite - 1].element = Futile.atlasManager.GetElementWithName("Mutant_HeartTumor");
                     sLeaser.sprites[playerModule.whiskersprite - 1].isVisible = true;
                     sLeaser.sprites[playerModule.whiskersprite - 2].isVisible = true;
-                    Vector2 vector3 = sLeaser.sprites[0].GetPosition();
-                    vector3 -= 12f * Custom.DegToVec(sLeaser.sprites[0].rotation);
-                    sLeaser.sprites[playerModule.whiskersprite - 1].SetPosition(vector3);
+                    Vector2 heartPos = sLeaser.sprites[0].GetPosition();
+                    heartPos -= 12f * Custom.DegToVec(sLeaser.sprites[0].rotation);
+                    sLeaser.sprites[playerModule.whiskersprite - 1].SetPosition(heartPos);
                     sLeaser.sprites[playerModule.whiskersprite - 1].rotation = sLeaser.sprites[0].rotation;
                     sLeaser.sprites[playerModule.whiskersprite - 1].color = GetPlayerColor(self.owner as Player, 2);
                     HeartBeat(sLeaser.sprites[playerModule.whiskersprite - 1], self.owner as Player);
-                    sLeaser.sprites[playerModule.whiskersprite - 2].SetPosition(vector3);
+                    sLeaser.sprites[playerModule.whiskersprite - 2].SetPosition(heartPos);
                     sLeaser.sprites[playerModule.whiskersprite - 2].rotation = sLeaser.sprites[0].rotation;
                     sLeaser.sprites[playerModule.whiskersprite - 2].color = GetPatternColor(self.owner as Player);
                     HeartBeat(sLeaser.sprites[playerModule.whiskersprite - 2], self.owner as Player);
@@ -255,22 +254,22 @@ namespace Mutant.Mutant_Player
                         sLeaser.sprites[playerModule.whiskersprite - 4].element = Futile.atlasManager.GetElementWithName("Mutant_TumorPattern");
 
                     }
-                    Vector2 vector4 = sLeaser.sprites[3].GetPosition();
+                    Vector2 tumorPos = sLeaser.sprites[3].GetPosition();
                     if (playerModule.headLevel == 1)
                     {
-                        vector4 += 22f * Custom.DegToVec(sLeaser.sprites[0].rotation);
-                        vector4 -= 20f * Custom.DegToVec(sLeaser.sprites[0].rotation + 90f);
+                        tumorPos += 22f * Custom.DegToVec(sLeaser.sprites[0].rotation);
+                        tumorPos -= 20f * Custom.DegToVec(sLeaser.sprites[0].rotation + 90f);
                     }
                     else
                     {
-                        vector4 += 19f * Custom.DegToVec(sLeaser.sprites[0].rotation);
-                        vector4 -= 7f * Custom.DegToVec(sLeaser.sprites[0].rotation + 90f);
+                        tumorPos += 19f * Custom.DegToVec(sLeaser.sprites[0].rotation);
+                        tumorPos -= 7f * Custom.DegToVec(sLeaser.sprites[0].rotation + 90f);
                     }
 
-                    sLeaser.sprites[playerModule.whiskersprite - 3].SetPosition(vector4);
+                    sLeaser.sprites[playerModule.whiskersprite - 3].SetPosition(tumorPos);
                     sLeaser.sprites[playerModule.whiskersprite - 3].rotation = sLeaser.sprites[0].rotation;
                     sLeaser.sprites[playerModule.whiskersprite - 3].color = GetPlayerColor(self.owner as Player, 2);
-                    sLeaser.sprites[playerModule.whiskersprite - 4].SetPosition(vector4);
+                    sLeaser.sprites[playerModule.whiskersprite - 4].SetPosition(tumorPos);
                     sLeaser.sprites[playerModule.whiskersprite - 4].rotation = sLeaser.sprites[0].rotation;
                     sLeaser.sprites[playerModule.whiskersprite - 4].color = GetPatternColor(self.owner as Player);
                     sLeaser.sprites[playerModule.whiskersprite - 3].isVisible = true;
@@ -370,26 +369,23 @@ namespace Mutant.Mutant_Player
         public static UnityEngine.Color GetPatternColor(Player self)
         {
             PlayerModuleManager.PlayerModule playerModule;
-            bool flag = PlayerModuleManager.PlayerModules.TryGetValue(self, out playerModule);
-            if (flag)
+            if (PlayerModuleManager.PlayerModules.TryGetValue(self, out playerModule))
             {
 
-                float num = playerModule.stuncounter;
+                float stun = playerModule.stuncounter;
                 UnityEngine.Color color = Tryget3Color(self);
-                if (!(num < 50f))
+                if (!(stun < 50f))
                 {
-                    UnityEngine.Color final_color = UnityEngine.Color.Lerp(UnityEngine.Color.gray, color, (num - 50f) / 50f);
-                    return final_color;
+                    return UnityEngine.Color.Lerp(UnityEngine.Color.gray, color, (stun - 50f) / 50f);
                 }
-                UnityEngine.Color final_color2 = UnityEngine.Color.Lerp(UnityEngine.Color.clear, UnityEngine.Color.gray, num / 50f);
-                return final_color2;
+                return UnityEngine.Color.Lerp(UnityEngine.Color.clear, UnityEngine.Color.gray, stun / 50f);
             }
             else return Tryget3Color(self);
         }
         public static UnityEngine.Color Tryget3Color(Player self)
         {                
-                bool flag = PlayerGraphics.jollyColors[self.playerState.playerNumber].Length > 3;
-                if (!flag)
+                bool hasFourthColor = PlayerGraphics.jollyColors[self.playerState.playerNumber].Length > 3;
+                if (!hasFourthColor)
                 {
                     return PlayerGraphics.JollyColor(self.playerState.playerNumber, 0);
                 }
@@ -415,8 +411,7 @@ namespace Mutant.Mutant_Player
         public static void HeartBeat(FSprite fSprite, Player self)
         {
             PlayerModuleManager.PlayerModule playerModule;
-            bool flag = PlayerModuleManager.PlayerModules.TryGetValue(self, out playerModule);
-            if (flag)
+            if (PlayerModuleManager.PlayerModules.TryGetValue(self, out playerModule))
             {
                 if (playerModule.heartbeatTimer < 0)
                 {
