@@ -34,7 +34,7 @@ namespace Mutant.Mutant_Player
         {
             On.Player.Update += Player_Revive;
             On.Player.Update += Player_Update_1;
-            On.Player.Update += Player_Stronth;
+            On.Player.Update += Player_Strength;
             On.Player.Update += Player_Catch;
             On.Player.Update += Player_Tube;
             On.Player.Update += Player_ReviveCreature;
@@ -42,8 +42,8 @@ namespace Mutant.Mutant_Player
             On.Player.Update += Player_ElectricityDie;
 			On.Player.ThrowObject += Player_Throw;
             On.Player.CanIPickThisUp += Player_CanIPickThisUp;
-			On.DartMaggot.Update += Player_DratMaggot;
-			On.Centipede.Shock += CentipedeShoce;
+			On.DartMaggot.Update += Player_DartMaggot;
+			On.Centipede.Shock += Centipede_Shock;
 			On.Creature.Violence += Creature_Violence;
 
 
@@ -106,7 +106,7 @@ namespace Mutant.Mutant_Player
 				}
 			}
 		}
-		public static void CentipedeShoce(On.Centipede.orig_Shock orig,Centipede self ,PhysicalObject shockObj)
+		public static void Centipede_Shock(On.Centipede.orig_Shock orig,Centipede self ,PhysicalObject shockObj)
 		{
             if (shockObj != null && shockObj is Player && (shockObj as Player).slugcatStats.name.value == "Mutant")
             {
@@ -117,7 +117,7 @@ namespace Mutant.Mutant_Player
 			}
 			orig(self,shockObj);
 		}
-		public static void Player_DratMaggot(On.DartMaggot.orig_Update orig, DartMaggot self, bool eu)
+		public static void Player_DartMaggot(On.DartMaggot.orig_Update orig, DartMaggot self, bool eu)
 		{
             if (self.stuckInChunk != null && self.stuckInChunk.owner is Player && (self.stuckInChunk.owner as Player).slugcatStats.name.value == "Mutant" && Immune)
             {
@@ -139,14 +139,13 @@ namespace Mutant.Mutant_Player
 				int Legnumber;
 				if (self.room != null && self.room.game.IsStorySession)
 				{
-					StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                     {
-                        if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
-                    Legnumber = rawText.Legnumber;
+                    Legnumber = savedata.Legnumber;
                 }
 				else
 				{
@@ -404,10 +403,8 @@ namespace Mutant.Mutant_Player
             }
 		}
 
-		//////2차
 		public static void Player_Revive(On.Player.orig_Update orig, Player self, bool eu)
         {
-			bool isdead = self.dead;
             if (self.slugcatStats.name.value == "Mutant")
             {
                 PlayerModuleManager.PlayerModules.TryGetValue(self, out PlayerModuleManager.PlayerModule mod);
@@ -516,14 +513,13 @@ namespace Mutant.Mutant_Player
 				int Legnumber;
 				if (self.room != null && self.room.game.IsStorySession)
 				{
-                    StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                     {
-                        if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
-                    Legnumber = rawText.Legnumber;
+                    Legnumber = savedata.Legnumber;
                 }
 				else
 				{
@@ -637,14 +633,13 @@ namespace Mutant.Mutant_Player
 			int Legnumber;
 			if (self.room != null && self.room.game.IsStorySession)
 			{
-                StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                 SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                 {
-                    if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                    miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                    if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                    miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                 }
-                Legnumber = rawText.Legnumber;
+                Legnumber = savedata.Legnumber;
                 }
 			else
 			{
@@ -682,7 +677,7 @@ namespace Mutant.Mutant_Player
 				}
 			}
 		}
-		public static void Player_Stronth(On.Player.orig_Update orig, Player self, bool eu)
+		public static void Player_Strength(On.Player.orig_Update orig, Player self, bool eu)
 		{
 			bool flip = self.animation == Player.AnimationIndex.Flip;
 			bool roket = self.animation == Player.AnimationIndex.RocketJump;
@@ -694,14 +689,13 @@ namespace Mutant.Mutant_Player
 				int Legnumber;
 				if (self.room != null && self.room.game.IsStorySession)
 				{
-                    StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                     {
-                        if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
-                    Legnumber = rawText.Legnumber;
+                    Legnumber = savedata.Legnumber;
                     }
 				else
 				{
@@ -947,7 +941,7 @@ namespace Mutant.Mutant_Player
 		public static void Player_Catch(On.Player.orig_Update orig, Player self, bool eu)
 		{
 			int xinput = self.input[0].x;
-			bool pickkeyd = self.input[0].pckp;
+			bool lastPckp = self.input[0].pckp;
 			orig(self, eu);
 			if (self.slugcatStats.name.value == "Mutant")
 			{
@@ -955,14 +949,13 @@ namespace Mutant.Mutant_Player
 				int Legnumber;
 				if (self.room != null && self.room.game.IsStorySession)
 				{
-                    StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                     {
-                        if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
-                    Legnumber = rawText.Legnumber;
+                    Legnumber = savedata.Legnumber;
                     }
 				else
 				{
@@ -1017,7 +1010,7 @@ namespace Mutant.Mutant_Player
 					{
 						if (mod.isinStorageMode)
 						{
-							if (self.input[0].pckp && !pickkeyd)
+							if (self.input[0].pckp && !lastPckp)
 							{
 								
 								if (mod.CatchItemList[mod.choosingIndex] == null)
@@ -1092,16 +1085,16 @@ namespace Mutant.Mutant_Player
 		}
 		public static void Player_Tube(On.Player.orig_Update orig, Player self, bool eu)
 		{
-			bool jmpckeyd = self.input[0].jmp;
+			bool lastJmp = self.input[0].jmp;
 			orig(self, eu);
 			if (self.slugcatStats.name.value == "Mutant")
 			{
 				PlayerModuleManager.PlayerModules.TryGetValue(self, out PlayerModuleManager.PlayerModule mod);
-				if(!mod.isinWalkingMode && self.canJump == 0 && self.input[0].jmp && !jmpckeyd)
+				if(!mod.isinWalkingMode && self.canJump == 0 && self.input[0].jmp && !lastJmp)
 				{
 					PlayerLonglegs.Get(self).IntoClimbmode(self);
 				}
-				else if (mod.isinWalkingMode && self.input[0].jmp && !jmpckeyd)
+				else if (mod.isinWalkingMode && self.input[0].jmp && !lastJmp)
 				{
 					PlayerLonglegs.Get(self).CloseWalkmode(self);
 					if(self.gravity == 0)
@@ -1131,14 +1124,13 @@ namespace Mutant.Mutant_Player
 				int Legnumber;
 				if (self.room != null && self.room.game.IsStorySession)
 				{
-                    StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                     {
-                        if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
-                    Legnumber = rawText.Legnumber;
+                    Legnumber = savedata.Legnumber;
                     }
 				else
 				{
@@ -1260,14 +1252,13 @@ namespace Mutant.Mutant_Player
 				int Legnumber;
 				if (self.room != null && self.room.game.IsStorySession)
 				{
-                    StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                     {
-                        if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
-                    Legnumber = rawText.Legnumber;
+                    Legnumber = savedata.Legnumber;
                     }
 				else
 				{
@@ -1464,12 +1455,12 @@ namespace Mutant.Mutant_Player
 
                     for (int i = 0; i < Random.Range(1, 3); i++)
                     {
-                        Vector2 a2 = self.firstChunk.pos;
-                        Vector2 a3 = self.firstChunk.pos + Custom.RNV() * 100000f;
+                        Vector2 start = self.firstChunk.pos;
+                        Vector2 farPoint = self.firstChunk.pos + Custom.RNV() * 100000f;
                         FloatRect floatRect = self.room.RoomRect;
-                        floatRect = Custom.RectCollision(a2, a3, floatRect.Grow(200f));
-                        Vector2 a4 = floatRect.GetCorner(FloatRect.CornerLabel.D);
-                        MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(self.firstChunk.pos, a4, 0,Mathf.Lerp(0.5f, 0.1f, Random.value));
+                        floatRect = Custom.RectCollision(start, farPoint, floatRect.Grow(200f));
+                        Vector2 boltEnd = floatRect.GetCorner(FloatRect.CornerLabel.D);
+                        MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(self.firstChunk.pos, boltEnd, 0,Mathf.Lerp(0.5f, 0.1f, Random.value));
                         obj.color = self.ShortCutColor();
                         obj.intensity = 1f;
                         self.room.AddObject(obj);
@@ -1532,12 +1523,12 @@ namespace Mutant.Mutant_Player
             Color color = player.ShortCutColor();
             for (int i = 0; i < Random.Range(3, 6); i++)//이펙트
             {
-                Vector2 a = player.firstChunk.pos;
-                Vector2 a2 = player.firstChunk.pos + Custom.RNV() * 100000f;
+                Vector2 start = player.firstChunk.pos;
+                Vector2 farPoint = player.firstChunk.pos + Custom.RNV() * 100000f;
                 FloatRect floatRect = player.room.RoomRect;
-                floatRect = Custom.RectCollision(a, a2, floatRect.Grow(200f));
-                Vector2 a3 = floatRect.GetCorner(FloatRect.CornerLabel.D);
-                MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(player.firstChunk.pos, a3, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
+                floatRect = Custom.RectCollision(start, farPoint, floatRect.Grow(200f));
+                Vector2 boltEnd = floatRect.GetCorner(FloatRect.CornerLabel.D);
+                MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(player.firstChunk.pos, boltEnd, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
                 obj.color = player.ShortCutColor();
                 obj.intensity = 1f;
                 player.room.AddObject(obj);
@@ -1562,12 +1553,12 @@ namespace Mutant.Mutant_Player
 			Color color = player.ShortCutColor();
 			for (int i = 0; i < Random.Range(3, 6); i++)//이펙트
 			{
-				Vector2 a = player.firstChunk.pos;
-				Vector2 a2 = player.firstChunk.pos + Custom.RNV() * 100000f;
+				Vector2 start = player.firstChunk.pos;
+				Vector2 farPoint = player.firstChunk.pos + Custom.RNV() * 100000f;
 				FloatRect floatRect = player.room.RoomRect;
-				floatRect = Custom.RectCollision(a, a2, floatRect.Grow(200f));
-				Vector2 a3 = floatRect.GetCorner(FloatRect.CornerLabel.D);
-				MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(player.firstChunk.pos, a3, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
+				floatRect = Custom.RectCollision(start, farPoint, floatRect.Grow(200f));
+				Vector2 boltEnd = floatRect.GetCorner(FloatRect.CornerLabel.D);
+				MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(player.firstChunk.pos, boltEnd, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
 				obj.color = player.ShortCutColor();
 				obj.intensity = 3f;
 				player.room.AddObject(obj);
@@ -1599,14 +1590,13 @@ namespace Mutant.Mutant_Player
 				int Legnumber;
 				if (self.room != null && self.room.game.IsStorySession)
 				{
-                    StoryGameSession storygamesession = self.room.game.GetStorySession; //파일 불러오기
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData rawText))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
                     {
-                        if (rawText == null) rawText = new MuatantSvaeData(); rawText.Legnumber = initalLegnumber;
-                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), rawText);
+                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
-                    Legnumber = rawText.Legnumber;
+                    Legnumber = savedata.Legnumber;
                     }
 				else
 				{
@@ -1624,7 +1614,6 @@ namespace Mutant.Mutant_Player
 					{
 						if (Legnumber >= revivelegssnumber && self != null)
 						{
-							Room room = self.room;
 							mod.StartRevive = true;
 							mod.Reviving = true;
 
@@ -1656,7 +1645,6 @@ namespace Mutant.Mutant_Player
 					{
 						if (Legnumber >= revivelegssnumber && self != null)
 						{
-							Room room = self.room;
 							mod.StartRevive = true;
 							mod.Reviving = true;
 
@@ -1855,7 +1843,6 @@ namespace Mutant.Mutant_Player
 		{
 			if (self != null && self.slugcatStats.name.value == "Mutant")
 			{
-				PlayerModuleManager.PlayerModules.TryGetValue(self, out PlayerModuleManager.PlayerModule mod);
 				PlayerLonglegs.Get(self).Leg_Update(self);
 
 			}
@@ -1864,7 +1851,6 @@ namespace Mutant.Mutant_Player
 
 			orig(self, eu);
 		}
-		//////3차
 
 		//타일 및 tail 할당
 
