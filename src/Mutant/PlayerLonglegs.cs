@@ -56,10 +56,10 @@ namespace Mutant
             //初始化抓取贴图
             for (int index = 0; index < 100; index++)
             {
-                for (int _index = 0; _index < module.LegLong; _index++)
+                for (int segment = 0; segment < module.LegLong; segment++)
                 {
-                    module.PointList[index, _index, 0] = (self.graphicsModule as PlayerGraphics).head.pos;
-                    module.PointList[index, _index, 2] = Vector2.zero;
+                    module.PointList[index, segment, 0] = (self.graphicsModule as PlayerGraphics).head.pos;
+                    module.PointList[index, segment, 2] = Vector2.zero;
                 }
             }
         }
@@ -217,33 +217,33 @@ namespace Mutant
             //获取玩家视野内所有可以进食的能食物
             foreach (UpdatableAndDeletable upable in room.updateList)
             {
-                bool Do = true;
+                bool selectable = true;
 
                 for (int i = 0; i < 2; i++)
                 {
                     if (self.grasps[i] != null && self.grasps[i].grabbed == upable)
                     {
-                        Do = false;
+                        selectable = false;
                         break;
                     }
                 }
 
-                for (int _index = 0; _index < Legnumber; _index++)
+                for (int otherLeg = 0; otherLeg < Legnumber; otherLeg++)
                 {
-                    if (_index == index) continue;
-                    if (module.AimFoods[_index] == upable)
+                    if (otherLeg == index) continue;
+                    if (module.AimFoods[otherLeg] == upable)
                     {
-                        Do = false;
+                        selectable = false;
                         break;
                     }
                 }
 
                 if (module.CatchItemList.Contains(upable))
                 {
-                    Do = false;
+                    selectable = false;
                 }
                 
-                if (upable is IPlayerEdible && (upable as IPlayerEdible).Edible && Do)
+                if (upable is IPlayerEdible && (upable as IPlayerEdible).Edible && selectable)
                 {
                     list.Add(upable as PhysicalObject);
                 }
@@ -296,7 +296,7 @@ namespace Mutant
             List<Vector2> list = new List<Vector2>();
 
             //这是我们想得到的最近的墙面的方向（如果没有输入就假设它在前方为self.firstChunk.vel）
-            Vector2 Aim = new Vector2(self.input[0].x, self.input[0].y) * 60f;
+            Vector2 wantedDir = new Vector2(self.input[0].x, self.input[0].y) * 60f;
 
             //当前视野内所有可以投射的方向（-1，0）~（1，0）的秒针范围内等间隔发出视线，步进15
             for (float x = -1f; x <= 1f; x += 0.5f)
@@ -332,7 +332,7 @@ namespace Mutant
             int aim = 0;
             for (int i = 1; i < list.Count; i++)
             {
-                if ((list[i] - Aim).magnitude < (list[aim] - Aim).magnitude)
+                if ((list[i] - wantedDir).magnitude < (list[aim] - wantedDir).magnitude)
                 {
                     aim = i;
                 }
@@ -344,7 +344,7 @@ namespace Mutant
         }
 
         //随机得到一个墙面
-        public Vector2 getRamdonTile(Player self)
+        public Vector2 getRandomTile(Player self)
         {
             List<Vector2> list = new List<Vector2>();
             for (float x = -1f; x <= 1f; x += 0.2f)
@@ -719,14 +719,14 @@ namespace Mutant
             
                 if (module.CatchItemList[index] != null)
                 {
-                    Vector2 aimPos = getForce(module.CatchItemList[index].firstChunk.pos, self.firstChunk.pos, 200, 0.4f, 0, 0);
+                    Vector2 pull = getForce(module.CatchItemList[index].firstChunk.pos, self.firstChunk.pos, 200, 0.4f, 0, 0);
 
                     //如果抓取物是玩家的话
                     if (module.CatchItemList[index] is Player)
                     {
                         //双向拉拽
-                        module.CatchItemList[index].firstChunk.vel += aimPos;
-                        self.firstChunk.vel -= aimPos;
+                        module.CatchItemList[index].firstChunk.vel += pull;
+                        self.firstChunk.vel -= pull;
                         module.PointList[index, module.LegLong - 1, 0] = module.CatchItemList[index].firstChunk.pos;
                         module.PointList[index, module.LegLong - 1, 2] = Vector2.zero;
                     }
@@ -739,8 +739,8 @@ namespace Mutant
                         )
                     {
                         //双向拉拽
-                        module.CatchItemList[index].firstChunk.vel += aimPos;
-                        self.firstChunk.vel -= aimPos;
+                        module.CatchItemList[index].firstChunk.vel += pull;
+                        self.firstChunk.vel -= pull;
                         module.PointList[index, module.LegLong - 1, 0] = module.CatchItemList[index].firstChunk.pos;
                         module.PointList[index, module.LegLong - 1, 2] = Vector2.zero;
                     }
@@ -758,9 +758,7 @@ namespace Mutant
 
                             if (HurtAim != null && !module.isinStorageMode && gun.abstractRifle.currentAmmo()>0)
                             {
-                                Vector2 AimPos = (HurtAim.firstChunk.pos - module.PointList[index, module.LegLong - 1, 0]).normalized;
-
-                                gun.aimDir = AimPos;
+                                gun.aimDir = (HurtAim.firstChunk.pos - module.PointList[index, module.LegLong - 1, 0]).normalized;
                                 if (gun.counter < 1)
                                 {
                                     gun.abstractRifle.setCurrentAmmo(gun.abstractRifle.currentAmmo()-1);
@@ -771,14 +769,14 @@ namespace Mutant
                             //没有子弹而且物品栏有弹药则自动装弹
                             if(!(gun.abstractRifle.currentAmmo() > 0))
                             {
-                                for (int _index = 0; _index < legnumberMax; _index++)
+                                for (int ammoLeg = 0; ammoLeg < legnumberMax; ammoLeg++)
                                 {
-                                    PhysicalObject physicalObject = module.CatchItemList[_index];
-                                    if (physicalObject != null && JokeRifle.IsValidAmmo(physicalObject))
+                                    PhysicalObject ammo = module.CatchItemList[ammoLeg];
+                                    if (ammo != null && JokeRifle.IsValidAmmo(ammo))
                                     {
-                                        (module.CatchItemList[index] as JokeRifle).ReloadRifle(physicalObject);
-                                        ReleaseToLeg(self, _index);
-                                        physicalObject.Destroy();
+                                        gun.ReloadRifle(ammo);
+                                        ReleaseToLeg(self, ammoLeg);
+                                        ammo.Destroy();
                                         break;
                                     }
                                 }
@@ -922,7 +920,7 @@ namespace Mutant
                     //获取是否有能食用的食物
                     if (getFoodinRoom(self, self.room, 0) != null && module.CatchItemList[0] == null)
                     {
-                        LegTyrGetFood(self, 0);
+                        LegTryGetFood(self, 0);
                     }
                     else if (
                             module.CatchItemList[0] != null &&
@@ -935,7 +933,7 @@ namespace Mutant
                     }
                     else
                     {
-                        LegDefultmode(self, 0);
+                        LegDefaultmode(self, 0);
                     }
 
                 }
@@ -947,7 +945,7 @@ namespace Mutant
                     if (
                         getFoodinRoom(self, self.room, 1) != null && module.CatchItemList[1] == null)
                     {
-                        LegTyrGetFood(self, 1);
+                        LegTryGetFood(self, 1);
                     }
                     else if (
                         module.CatchItemList[1] != null &&
@@ -982,13 +980,13 @@ namespace Mutant
                             module.PointList[1, module.LegLong - 1, 2] += new Vector2(Random.Range(-3, 3), Random.Range(-3, 3) * module.HurtLegTimer[1] * 3);
 
                             //如果未死亡
-                            Vector2 Aim_p = ((module.HurtCreature[1] as Creature).firstChunk.pos - self.firstChunk.pos).normalized;
+                            Vector2 creatureDir = ((module.HurtCreature[1] as Creature).firstChunk.pos - self.firstChunk.pos).normalized;
                             //摩擦牵引
                             if (!(module.HurtCreature[1] as Creature).dead && module.Plugin.Traction)
                             {
-                                Vector2 aimPos = getForce((module.HurtCreature[1] as Creature).firstChunk.pos, self.firstChunk.pos + 150 * Aim_p, 20, 0.03f, 3, 1);
-                                (module.HurtCreature[1] as Creature).firstChunk.vel += aimPos;
-                                self.firstChunk.vel -= aimPos * 0.5f;
+                                Vector2 pull = getForce((module.HurtCreature[1] as Creature).firstChunk.pos, self.firstChunk.pos + 150 * creatureDir, 20, 0.03f, 3, 1);
+                                (module.HurtCreature[1] as Creature).firstChunk.vel += pull;
+                                self.firstChunk.vel -= pull * 0.5f;
                             }
                             (module.HurtCreature[1] as Creature).firstChunk.vel *= 0.9f;
                         }
@@ -1000,7 +998,7 @@ namespace Mutant
                             module.HurtLegTimer[1] = 0;
 
                             //如果是敌人就创建一个卵生虫蛋
-                            if ((module.HurtCreature[1] as Creature) is Creature)
+                            if (module.HurtCreature[1] is Creature)
                             {
                                 Color color = (module.HurtCreature[1] as Creature).ShortCutColor();
                                 Color.RGBToHSV(color, out float hue, out float saturation, out float value);
@@ -1014,7 +1012,7 @@ namespace Mutant
                                 //产生一个爆炸
                                 self.room.AddObject(new Explosion(self.room, self, module.PointList[1, module.LegLong - 1, 0], 2, 10f, 4f, 0f, 0.25f, 0.25f, module.HurtCreature[1] as Creature, 0.7f, 160f, 1f));
                             
-                                if((module.HurtCreature[1] as Creature) is Player)
+                                if(module.HurtCreature[1] is Player)
                                 {
                                     (module.HurtCreature[1] as Player).playerState.meatLeft--;
                                     if ((module.HurtCreature[1] as Player).State.meatLeft <= 0)
@@ -1046,7 +1044,7 @@ namespace Mutant
                     else
                     {
                         module.HurtLegTimer[1] = 0;
-                        LegDefultmode(self, 1);
+                        LegDefaultmode(self, 1);
                     }
                 }
 
@@ -1120,7 +1118,7 @@ namespace Mutant
                             {
                                 module.AimFoods[2] = null;
                             }
-                            LegTyrGetFood(self, 2);
+                            LegTryGetFood(self, 2);
                         }
                         else if (
                             module.CatchItemList[2] != null &&
@@ -1132,7 +1130,7 @@ namespace Mutant
                         }
                         else
                         {
-                            LegDefultmode(self, 2);
+                            LegDefaultmode(self, 2);
                         }
                     }
                 }
@@ -1215,7 +1213,7 @@ namespace Mutant
                         //获取是否有能食用的食物
                         if (getFoodinRoom(self, self.room, 3) != null && module.CatchItemList[3] == null)
                         {
-                            LegTyrGetFood(self, 3);
+                            LegTryGetFood(self, 3);
                         }
                         else if
                             (
@@ -1228,7 +1226,7 @@ namespace Mutant
                         }
                         else
                         {
-                            LegDefultmode(self, 3);
+                            LegDefaultmode(self, 3);
                         }
                     }
 
@@ -1244,7 +1242,7 @@ namespace Mutant
                                 {
                                     module.AimFoods[index] = null;
                                 }
-                                LegTyrGetFood(self, index);
+                                LegTryGetFood(self, index);
                             }
 
                             //如果筛选器里面有食物且为真才能进食
@@ -1282,13 +1280,13 @@ namespace Mutant
                                     module.PointList[index, module.LegLong - 1, 2] += new Vector2(Random.Range(-3, 3), Random.Range(-3, 3)*module.HurtLegTimer[index]*3);
 
                                     //如果未死亡
-                                    Vector2 Aim_p = ((module.HurtCreature[index] as Creature).firstChunk.pos - self.firstChunk.pos).normalized;
+                                    Vector2 creatureDir = ((module.HurtCreature[index] as Creature).firstChunk.pos - self.firstChunk.pos).normalized;
                                     //摩擦牵引
                                     if (!(module.HurtCreature[index] as Creature).dead && module.Plugin.Traction)
                                     {
-                                        Vector2 aimPos = getForce((module.HurtCreature[index] as Creature).firstChunk.pos, self.firstChunk.pos + 150 * Aim_p, 20, 0.03f, 3, 1);
-                                        (module.HurtCreature[index] as Creature).firstChunk.vel += aimPos;
-                                        self.firstChunk.vel -= aimPos * 0.5f;
+                                        Vector2 pull = getForce((module.HurtCreature[index] as Creature).firstChunk.pos, self.firstChunk.pos + 150 * creatureDir, 20, 0.03f, 3, 1);
+                                        (module.HurtCreature[index] as Creature).firstChunk.vel += pull;
+                                        self.firstChunk.vel -= pull * 0.5f;
                                     }
                                     (module.HurtCreature[index] as Creature).firstChunk.vel *= 0.9f;
                                 }
@@ -1300,7 +1298,7 @@ namespace Mutant
                                     module.HurtLegTimer[index] = 0;
 
                                     //如果是敌人就创建一个卵生虫蛋
-                                    if ((module.HurtCreature[index] as Creature) is Creature)
+                                    if (module.HurtCreature[index] is Creature)
                                     {
                                         Color color = (module.HurtCreature[index] as Creature).ShortCutColor();
                                         Color.RGBToHSV(color, out float hue, out float saturation, out float value);
@@ -1314,7 +1312,7 @@ namespace Mutant
                                         //产生一个爆炸
                                         self.room.AddObject(new Explosion(self.room, self, module.PointList[index, module.LegLong - 1, 0], 2, 10f, 4f, 0f, 0.25f, 0.25f, module.HurtCreature[index] as Creature, 0.7f, 160f, 1f));
 
-                                        if ((module.HurtCreature[index] as Creature) is Player)
+                                        if (module.HurtCreature[index] is Player)
                                         {
                                             (module.HurtCreature[index] as Player).playerState.meatLeft--;
                                             if ((module.HurtCreature[index] as Player).State.meatLeft <= 0)
@@ -1345,7 +1343,7 @@ namespace Mutant
                             }
                             else
                             {
-                                LegDefultmode(self, index);
+                                LegDefaultmode(self, index);
                             }
                         }
                     }
@@ -1479,7 +1477,7 @@ namespace Mutant
         }
 
         //默认触手抓取模式，index为触手索引
-        public void LegDefultmode(Player self, int index)
+        public void LegDefaultmode(Player self, int index)
         {
             PlayerModuleManager.PlayerModules.TryGetValue(self, out var module);
 
@@ -1563,7 +1561,7 @@ namespace Mutant
 
                     if (module.TubeLegCatchPos[index] == Vector2.zero || (module.TubeLegCatchPos[index] - self.firstChunk.pos).magnitude >= 100)
                     {
-                        module.TubeLegCatchPos[index] = getRamdonTile(self);
+                        module.TubeLegCatchPos[index] = getRandomTile(self);
                     }
                     else
                     {
@@ -1625,25 +1623,25 @@ namespace Mutant
 
             if (self.graphicsModule != null && (self.graphicsModule) is PlayerGraphics && (self.graphicsModule as PlayerGraphics).owner is not null)
             {
-                for (int num = 0; num < legnumberMax; num++)
+                for (int leg = 0; leg < legnumberMax; leg++)
                 {
-                    for (int index = 1; index < module.LegLong; index++)
+                    for (int segment = 1; segment < module.LegLong; segment++)
                     {
-                        module.PointList[num, index, 1] = module.PointList[num, index, 0];
-                        module.PointList[num, index, 0] += module.PointList[num, index, 2];
+                        module.PointList[leg, segment, 1] = module.PointList[leg, segment, 0];
+                        module.PointList[leg, segment, 0] += module.PointList[leg, segment, 2];
 
-                        module.PointList[num, index, 2] += getForce(module.PointList[num, index, 0], module.PointList[num, index - 1, 0], 10f, 0.7f, 2, 1f);
-                        module.PointList[num, index - 1, 2] += getForce(module.PointList[num, index - 1, 0], module.PointList[num, index, 0], 10f, 0.7f, 2, 1f);
-                        module.PointList[num, index, 2] += (self.graphicsModule as PlayerGraphics).owner.gravity * Vector2.down * 0.7f;
+                        module.PointList[leg, segment, 2] += getForce(module.PointList[leg, segment, 0], module.PointList[leg, segment - 1, 0], 10f, 0.7f, 2, 1f);
+                        module.PointList[leg, segment - 1, 2] += getForce(module.PointList[leg, segment - 1, 0], module.PointList[leg, segment, 0], 10f, 0.7f, 2, 1f);
+                        module.PointList[leg, segment, 2] += (self.graphicsModule as PlayerGraphics).owner.gravity * Vector2.down * 0.7f;
 
-                        module.PointList[num, index, 2] *= 0.8f;
+                        module.PointList[leg, segment, 2] *= 0.8f;
                     }
                 }
             }
         }
 
         //触手抓取食物模式
-        public void LegTyrGetFood(Player self, int index)
+        public void LegTryGetFood(Player self, int index)
         {
             PlayerModuleManager.PlayerModules.TryGetValue(self, out var module);
 
@@ -1919,7 +1917,7 @@ namespace Mutant
         //静止判定
         public class AbstractObjectOnLeg : AbstractPhysicalObject.AbstractObjectStick
         {
-            public AbstractObjectOnLeg(AbstractPhysicalObject player, AbstractPhysicalObject spear) : base(player, spear)
+            public AbstractObjectOnLeg(AbstractPhysicalObject player, AbstractPhysicalObject item) : base(player, item)
             {
             }
         }
