@@ -20,8 +20,8 @@ namespace Mutant.Mutant_Oracle
         //*****************************
         //MeetMutantTalk
         //*****************************
-        public static Hook hook_SeePlyaerHook;
-        public static Hook hook_NewActonHook;
+        public static Hook hook_SeePlayerHook;
+        public static Hook hook_NewActionHook;
         public static Hook hook_AddConversationEventsHook;
         public static Hook hook_UpdateHook;
 
@@ -33,17 +33,17 @@ namespace Mutant.Mutant_Oracle
             Plugin.MutantCustomAction.RegisterValues();
             Plugin.MutantCustomSubBehaviourID.RegisterValues();
             MethodInfo seePlayer = typeof(NSHOracleBehaviour).GetMethod("SeePlayer", BindingFlags.Instance | BindingFlags.Public);
-            MethodInfo SeePlayerHook = typeof(NSHOracleHook).GetMethod("SeePlayerHook", BindingFlags.Public | BindingFlags.Static);
-            if (seePlayer != null && SeePlayerHook != null)
+            MethodInfo seePlayerHook = typeof(NSHOracleHook).GetMethod("SeePlayerHook", BindingFlags.Public | BindingFlags.Static);
+            if (seePlayer != null && seePlayerHook != null)
             {
-                hook_SeePlyaerHook = new Hook(seePlayer, SeePlayerHook);
+                hook_SeePlayerHook = new Hook(seePlayer, seePlayerHook);
             }
 
             MethodInfo newAction = typeof(NSHOracleBehaviour).GetMethod("NewAction", BindingFlags.Instance | BindingFlags.Public);
             MethodInfo newActionHook = typeof(NSHOracleHook).GetMethod("NewActionHook", BindingFlags.Static | BindingFlags.Public);
             if (newAction != null && newActionHook != null)
             {
-                hook_NewActonHook = new Hook(newAction, newActionHook);
+                hook_NewActionHook = new Hook(newAction, newActionHook);
             }
 
             MethodInfo addConversationEvents = typeof(NSHOracleBehaviour).GetMethod(
@@ -74,8 +74,8 @@ namespace Mutant.Mutant_Oracle
             orig(self,eu);
             if (self.oracle.grabbedBy.Count > 0&&self.conversation!=null)
             {
-                foreach(var grapper in self.oracle.grabbedBy.ToArray())
-                    grapper.Release();
+                foreach(var grasp in self.oracle.grabbedBy.ToArray())
+                    grasp.Release();
                 self.conversation.paused = true;
                 self.conversation.Interrupt(self.conversation.Translate("I know what you want to do, but it is a very unpleasant experience for any existence like us.<LINE>So please don't do this again."), 60);
             }
@@ -198,8 +198,8 @@ namespace Mutant.Mutant_Oracle
                     if (State.playerEncountersWithMark==0 && inActionCounter > 20)
                     {
                         {
-                            bool hasalivehunter = false;
-                            bool hasalive = false;
+                            bool hasDeadHunter = false;
+                            bool hasAliveHunter = false;
                             foreach (AbstractCreature absplayer in oracle.room.world.game.Players)                          
                             {
                                 if ((absplayer.realizedCreature as Player)?.slugcatStats.name == SlugcatStats.Name.Red)
@@ -207,11 +207,11 @@ namespace Mutant.Mutant_Oracle
 
                                     if ((absplayer.realizedCreature as Player).dead)
                                     {
-                                        hasalivehunter = true; break;
+                                        hasDeadHunter = true; break;
                                     }
                                     else
                                     {
-                                        hasalive = true; break;
+                                        hasAliveHunter = true; break;
                                     }
                                 }
                             }
@@ -221,14 +221,14 @@ namespace Mutant.Mutant_Oracle
                             {
                                 if (daddy.Template.type== MoreSlugcats.MoreSlugcatsEnums.CreatureTemplateType.HunterDaddy)
                                 {
-                                    hasalivehunter = true; break;
+                                    hasDeadHunter = true; break;
                                 }
                             }
-                            if (hasalive)
+                            if (hasAliveHunter)
                             {
                                 owner.NewAction(MutantCustomAction.MeetMutant_WithAliveHunter);
                             }
-                            else if (hasalivehunter)
+                            else if (hasDeadHunter)
                             {
                                 owner.NewAction(MutantCustomAction.MeetMutant_WithHunter);
                             }
@@ -270,7 +270,7 @@ namespace Mutant.Mutant_Oracle
                     }                    
                     else if (State.playerEncountersWithMark == 5 && inActionCounter > 20)
                     {
-                        if (player.slugcatStats.name.value == "Mutant" && PlayerModuleManager.PlayerModules.TryGetValue(player, out var moudle) && GetHeartLevel(player) != 1)
+                        if (player.slugcatStats.name.value == "Mutant" && PlayerModuleManager.PlayerModules.TryGetValue(player, out _) && GetHeartLevel(player) != 1)
                         {
                             owner.NewAction(MutantCustomAction.MeetMutant_Talk5_badeng);
 
@@ -295,19 +295,19 @@ namespace Mutant.Mutant_Oracle
                     if (owner.conversation?.events.Count == 9 && !illnessadded)
                     {
                         illnessadded = true;
-                        Player player = null;
+                        Player hunter = null;
                         foreach (AbstractCreature absplayer in oracle.room.world.game.Players)
                         {
                             if ((absplayer.realizedCreature as Player)?.slugcatStats.name == SlugcatStats.Name.Red)
                             {
-                                player = absplayer.realizedCreature as Player;
+                                hunter = absplayer.realizedCreature as Player;
                                 break;
                             }
                         }
-                        if (player != null)
+                        if (hunter != null)
                         {
                             HunterExpansion.CustomDream.PlayerHooks.setRedsIllness = true;
-                            HunterExpansion.CustomEffects.RedsIllnessEffect effect = new HunterExpansion.CustomEffects.RedsIllnessEffect(player, oracle.room);
+                            HunterExpansion.CustomEffects.RedsIllnessEffect effect = new HunterExpansion.CustomEffects.RedsIllnessEffect(hunter, oracle.room);
                             oracle.room.AddObject(effect);
 
                         }
@@ -474,7 +474,7 @@ namespace Mutant.Mutant_Oracle
                 int heartnumber = 0;
                 foreach (AbstractCreature absplayer in conv.owner.oracle.room.world.game.Players)
                 {
-                    if (absplayer.realizedCreature is Player && PlayerModuleManager.PlayerModules.TryGetValue(absplayer.realizedCreature as Player, out var playermoudle))
+                    if (absplayer.realizedCreature is Player && PlayerModuleManager.PlayerModules.TryGetValue(absplayer.realizedCreature as Player, out _))
                     {
                         if (Plugin.GetHeartLevel(absplayer.realizedCreature as Player) == 1)
                         {
@@ -645,28 +645,28 @@ namespace Mutant.Mutant_Oracle
 
             public void KillPlayerUpdate()
             {
-                Player player = null;
+                Player hunter = null;
                 foreach (AbstractCreature absplayer in oracle.room.world.game.Players)
                 {
                     if ((absplayer.realizedCreature as Player)?.slugcatStats.name == SlugcatStats.Name.Red)
                     {
-                        player = absplayer.realizedCreature as Player;
+                        hunter = absplayer.realizedCreature as Player;
                         break;
                     }
                 }
-                if (player == null) return;
-                if ((!player.dead || owner.killFac > 0.5f) && player.room == oracle.room)
+                if (hunter == null) return;
+                if ((!hunter.dead || owner.killFac > 0.5f) && hunter.room == oracle.room)
                 {
                     owner.killFac += 0.025f;
 
                     if (owner.killFac >= 1f )
                     {
-                        player.mainBodyChunk.vel += Custom.RNV() * 12f;
+                        hunter.mainBodyChunk.vel += Custom.RNV() * 12f;
                         for (int i = 0; i < 20; i++)
                         {
-                            oracle.room.AddObject(new Spark(player.mainBodyChunk.pos, Custom.RNV() * UnityEngine.Random.value * 40f, new Color(1f, 1f, 1f), null, 30, 120));
+                            oracle.room.AddObject(new Spark(hunter.mainBodyChunk.pos, Custom.RNV() * UnityEngine.Random.value * 40f, new Color(1f, 1f, 1f), null, 30, 120));
                         }
-                        player.Die();
+                        hunter.Die();
 
 
                         owner.killFac = 0f;
@@ -674,7 +674,7 @@ namespace Mutant.Mutant_Oracle
                 }
                 else
                 {
-                    if (player.dead)
+                    if (hunter.dead)
                     {
                         foreach (var effects in oracle.room.updateList)
                         {
@@ -696,12 +696,12 @@ namespace Mutant.Mutant_Oracle
 
             public void BadEndUpdate()
             {
-                List<Player> absplayers = new List<Player>();
-                absplayers.Add(player);
+                List<Player> players = new List<Player>();
+                players.Add(player);
                 if (BadEndCounter > 30&& BadEndCounter<440)
                 {
                     movementBehavior = CustomMovementBehavior.Investigate;
-                    foreach (var player in absplayers)
+                    foreach (var player in players)
                     {
                         player.Stun(20);
                         player.mainBodyChunk.vel += Vector2.ClampMagnitude(oracle.room.MiddleOfTile(24, 14) - player.mainBodyChunk.pos, 40f) / 40f * 3.2f * Mathf.InverseLerp(20f, 160f, (float)BadEndCounter);
@@ -715,7 +715,7 @@ namespace Mutant.Mutant_Oracle
                 if (BadEndCounter == 300)
                 {
 
-                    foreach (var player in absplayers)
+                    foreach (var player in players)
                     {
                         player.Stun(40);
                         for (int j = 0; j < 20; j++)
@@ -725,12 +725,12 @@ namespace Mutant.Mutant_Oracle
                         }
                         if (player.slugcatStats.name.value == "Mutant")
                         {
-                            PlayerModuleManager.PlayerModules.TryGetValue(player, out var moudle);
+                            PlayerModuleManager.PlayerModules.TryGetValue(player, out var module);
                             var bomb = new AbstractPhysicalObject(oracle.room.world, MoreSlugcats.MoreSlugcatsEnums.AbstractObjectType.SingularityBomb, null, player.abstractCreature.pos, oracle.room.world.game.GetNewID());
                             oracle.room.abstractRoom.AddEntity(bomb);
                             bomb.RealizeInRoom();
 
-                            moudle.isbodyempty = true;
+                            module.isbodyempty = true;
 
                             Plugin.SetHeartLevel(player, 0);
                         }
@@ -740,7 +740,7 @@ namespace Mutant.Mutant_Oracle
                 if (BadEndCounter == 370)
                 {
 
-                    foreach (var player in absplayers)
+                    foreach (var player in players)
                     {
                         player.Stun(40);
                         for (int j = 0; j < 20; j++)
@@ -751,17 +751,17 @@ namespace Mutant.Mutant_Oracle
                         if (player.slugcatStats.name.value == "Mutant")
                         {
 
-                            PlayerModuleManager.PlayerModules.TryGetValue(player, out var moudle);
+                            PlayerModuleManager.PlayerModules.TryGetValue(player, out var module);
 
                             Mutant_Hook.ReduceLeg(player, -1);
-                            moudle.isheadempty = true;
+                            module.isheadempty = true;
                         }
                     }
                     oracle.room.PlaySound(SoundID.SS_AI_Give_The_Mark_Boom, 0, 1, 1);
                 }
                 if (BadEndCounter == 440)
                 {
-                    foreach (var player in absplayers)
+                    foreach (var player in players)
                     {
                         player.Stun(40);
                         for (int j = 0; j < 20; j++)
@@ -777,9 +777,9 @@ namespace Mutant.Mutant_Oracle
 
                     owner.oracle.room.world.game.GoToRedsGameOver();
                 }
-                if (BadEndCounter > 400 && BadEndCounter < 580 && absplayers.Count != 0 && !owner.setPutDown)
+                if (BadEndCounter > 400 && BadEndCounter < 580 && players.Count != 0 && !owner.setPutDown)
                 {
-                    foreach (var player in absplayers)
+                    foreach (var player in players)
                     {
                         player.mainBodyChunk.vel += 0.8f * Vector2.up + 0.05f * Vector2.up * Mathf.InverseLerp(300f, 380f, (float)BadEndCounter);
                         player.bodyChunks[1].vel += 0.8f * Vector2.up;
@@ -791,10 +791,10 @@ namespace Mutant.Mutant_Oracle
 
                     }
                 }
-                if (BadEndCounter > 400 && absplayers.Count != 0)
+                if (BadEndCounter > 400 && players.Count != 0)
                 {
                     movementBehavior = CustomMovementBehavior.Talk;
-                    foreach (var player in absplayers)
+                    foreach (var player in players)
                     {
                         if (player.graphicsModule != null) (player.graphicsModule as PlayerGraphics).markAlpha = Mathf.Max((player.graphicsModule as PlayerGraphics).markAlpha, Mathf.InverseLerp(500f, 300f, (float)BadEndCounter));
                     }

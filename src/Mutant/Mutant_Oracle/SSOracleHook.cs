@@ -144,7 +144,7 @@ namespace Mutant.Mutant_Oracle
 
             foreach (AbstractCreature player in self.oracle.room.game.Players)
             {
-                if ((player.realizedCreature as Player) is Player p && p.slugcatStats.name.value == "Mutant")
+                if (player.realizedCreature is Player p && p.slugcatStats.name.value == "Mutant")
                 {
                     break;
                 }
@@ -221,7 +221,7 @@ namespace Mutant.Mutant_Oracle
                     {
                         if (p != null)
                         {
-                            PlayerModuleManager.PlayerModules.TryGetValue(p, out var module);
+                            PlayerModuleManager.PlayerModules.TryGetValue(p, out _);
                             SetHeartLevel(p, 1);
                         }
                     }
