@@ -99,7 +99,7 @@ namespace Mutant
         private void ComboBox_DropDownClosed(object sender, EventArgs e)
         {
             var combo_uart = sender as ComboBox;
-            var radioUartSelected = combo_uart.SelectedItem as ComboBoxItem;
+            var selectedUart = combo_uart.SelectedItem as ComboBoxItem;
         }
 
         public void get_port_name()
@@ -149,14 +149,14 @@ namespace Mutant
             xport.Write(data, 0, 37);
         }
 
-        public void Kirim_item_bool(SerialPort xport, bool xdata, byte xarah, byte xvariabel, byte xsub_variabel, byte xindex, byte jumlah)
+        public void Kirim_item_bool(SerialPort xport, bool xdata, byte xarah, byte xvariabel, byte xsub_variabel, byte xindex, byte xsub_index)
         {
             byte[] data = new byte[40];
             data[0] = xarah;
             data[1] = xvariabel;
             data[2] = xsub_variabel;
             data[3] = xindex;
-            data[4] = jumlah;
+            data[4] = xsub_index;
             if(xdata)
             {
                 data[5] = 1;
@@ -243,9 +243,9 @@ namespace Mutant
 
                 Kirim_item_byte(port, (byte)settingan.JumlahProses, 0, (byte)variabel.JumlahProses, 0, 0);
                 Kirim_item_bool(port, settingan.AktifkanIOT, 0, (byte)variabel.AktifkanIOT, 0, 0, 0);
-                Kirim_item_byte(port, (byte)settingan.ExtendedDisplay, 0, (byte)variabel.ExtendedDisplay, 0, 0);
-                Kirim_item_byte(port, (byte)settingan.LoraAddress, 0, (byte)variabel.LoraAddress, 0, 0);
-                Kirim_item_byte(port, (byte)settingan.LoraChannel, 0, (byte)variabel.LoraChannel, 0, 0);
+                Kirim_item_byte(port, settingan.ExtendedDisplay, 0, (byte)variabel.ExtendedDisplay, 0, 0);
+                Kirim_item_byte(port, settingan.LoraAddress, 0, (byte)variabel.LoraAddress, 0, 0);
+                Kirim_item_byte(port, settingan.LoraChannel, 0, (byte)variabel.LoraChannel, 0, 0);
 
                 Kirim_item(port, settingan.SSID, 0, (byte)variabel.SSID, 0, 0, (byte)settingan.SSID.Length);
                 Kirim_item(port, settingan.PasswordWifi, 0, (byte)variabel.PasswordWifi, 0, 0, (byte)settingan.PasswordWifi.Length);
@@ -259,17 +259,17 @@ namespace Mutant
                     {
                         for (int j = 0; j < 16; j++)
                         {
-                            Kirim_item_bool(port, settingan.Proses[(byte)i].Input[(byte)j], 0, (byte)variabel.Proses, (int)sub_variabel.Proses_Input, (byte)i, (byte)j);
+                            Kirim_item_bool(port, settingan.Proses[i].Input[j], 0, (byte)variabel.Proses, (int)sub_variabel.Proses_Input, (byte)i, (byte)j);
                         }
                         for (int j = 0; j < 32; j++)
                         {
-                            Kirim_item_bool(port, settingan.Proses[(byte)i].Output[(byte)j], 0, (byte)variabel.Proses, (int)sub_variabel.Proses_Output, (byte)i, (byte)j);
+                            Kirim_item_bool(port, settingan.Proses[i].Output[j], 0, (byte)variabel.Proses, (int)sub_variabel.Proses_Output, (byte)i, (byte)j);
                         }
-                        Kirim_item_bool(port, settingan.Proses[(byte)i].apakah_digunakan, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_apakah_digunakan, (byte)i, 0);
-                        Kirim_item_bool(port, settingan.Proses[(byte)i].DetectorOrSupervisory, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_DetectorOrSupervisory, (byte)i, 0);
-                        Kirim_item_bool(port, settingan.Proses[(byte)i].RelasiInput, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_RelasiInput, (byte)i, 0);
+                        Kirim_item_bool(port, settingan.Proses[i].apakah_digunakan, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_apakah_digunakan, (byte)i, 0);
+                        Kirim_item_bool(port, settingan.Proses[i].DetectorOrSupervisory, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_DetectorOrSupervisory, (byte)i, 0);
+                        Kirim_item_bool(port, settingan.Proses[i].RelasiInput, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_RelasiInput, (byte)i, 0);
 
-                        Kirim_item_byte(port, (byte)settingan.Proses[(byte)i].DelayRilis, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_DelayRilis, (byte)i);
+                        Kirim_item_byte(port, (byte)settingan.Proses[i].DelayRilis, 0, (byte)variabel.Proses, (int)sub_variabel.Proses_DelayRilis, (byte)i);
                     }
                     else
                     {
@@ -289,7 +289,7 @@ namespace Mutant
                 }
 
                 byte[] data = new byte[5];
-                data[0] = 2;
+                data[0] = (byte)arah.saving;
                 data[1] = 0;
                 data[2] = 0;
                 data[3] = 0;
@@ -391,7 +391,7 @@ namespace Mutant
                         {
                             setingan.Proses[i].Input[j] = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_Input, (byte)i, (byte)j);
                         }
-                        setingan.Proses[i].DelayRilis = baca_seting_int_array(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_DelayRilis, (byte)i, (byte)0);
+                        setingan.Proses[i].DelayRilis = baca_seting_int_array(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_DelayRilis, (byte)i, 0);
                         setingan.Proses[i].DetectorOrSupervisory = baca_seting_bool(port, (byte)variabel.Proses,(byte)sub_variabel.Proses_DetectorOrSupervisory, (byte)i,0);
                         setingan.Proses[i].RelasiInput = baca_seting_bool(port, (byte)variabel.Proses, (byte)sub_variabel.Proses_RelasiInput, (byte)i, 0);
                         setingan.Proses[i].Output = new bool[32];
@@ -617,8 +617,8 @@ namespace Mutant
             if (result == true)
             {
                 // Load document
-                var selected_file = System.IO.File.ReadAllText(dialog.FileName);
-                setingan = JsonSerializer.Deserialize<Setingan>(selected_file);
+                var isi_file = System.IO.File.ReadAllText(dialog.FileName);
+                setingan = JsonSerializer.Deserialize<Setingan>(isi_file);
                 LoadSetingan(setingan);
 
             }
@@ -646,8 +646,7 @@ namespace Mutant
             {
                 // Save document
                 string filename = dialog.FileName;
-                string xsetingan = saveString;
-                System.IO.File.WriteAllText(filename, xsetingan);
+                System.IO.File.WriteAllText(filename, saveString);
             }
         }
 
@@ -1028,13 +1027,13 @@ namespace Mutant
                 xproses.set_delay(set_xproses.DelayRilis);
                 for (int j = 0; j < 16; j++)
                 {
-                    xproses.set_nilai_input((byte)j, set_xproses.Input[j]);
+                    xproses.set_nilai_input(j, set_xproses.Input[j]);
                 }
                 xproses.set_relasi(set_xproses.RelasiInput);
                 xproses.set_detector_or_supervisory(set_xproses.DetectorOrSupervisory);
                 for (int j = 0; j < 32; j++)
                 {
-                    xproses.set_nilai_output((byte)j, set_xproses.Output[j]);
+                    xproses.set_nilai_output(j, set_xproses.Output[j]);
                 }
 
                 list_proses.Items.Add(xproses);

@@ -78,10 +78,10 @@ namespace Mutant
 			kotak[posisi].IsChecked = val;
 		}
 
-		public void set_urutan(int ax)
+		public void set_urutan(int nomor)
 		{
-			urutan = ax;
-			txt_urutan.Text = ax.ToString();
+			urutan = nomor;
+			txt_urutan.Text = nomor.ToString();
 		}
 
 		public int get_delay()
