@@ -27,7 +27,7 @@ for (int frame = 0; frame < 300; frame++)
     game.cameras[0].DrawUpdate(0.5f, 1f);
 }
 
-game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().TryGet("mutant0", out MuatantSvaeData record);
+game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().TryGet("mutant0", out MutantSaveData record);
 Console.WriteLine($"Tentacles: {record.Legnumber}");
 Console.WriteLine($"Food: {player.CurrentFood}, to hibernate: {player.slugcatStats.foodToHibernate}");
 Console.WriteLine($"Heart level: {Plugin.GetHeartLevel(player)}");

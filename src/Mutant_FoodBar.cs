@@ -93,9 +93,9 @@ public class Mutant_FoodBar
             // On a miss the out value may be null, so a fresh record starts at
             // Plugin.initalLegnumber and is stored under the key "mutant0", where later reads in
             // this save find it.
-            if (!saveData.TryGet("mutant" + 0, out Mutant.MuatantSvaeData mutantData))
+            if (!saveData.TryGet("mutant" + 0, out Mutant.MutantSaveData mutantData))
             {
-                if (mutantData == null) mutantData = new Mutant.MuatantSvaeData();
+                if (mutantData == null) mutantData = new Mutant.MutantSaveData();
                 mutantData.Legnumber = Mutant.Plugin.initalLegnumber;
                 saveData.Set("mutant" + 0, mutantData);
             }
@@ -127,9 +127,9 @@ public class Mutant_FoodBar
             // This reads the progression-wide misc data, where the session hook keeps the story's
             // record, and seeds a missing record the same way as the session hook.
             var saveData = SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(self.menu.manager.rainWorld.progression.miscProgressionData);
-            if (!saveData.TryGet("mutant" + 0, out Mutant.MuatantSvaeData mutantData))
+            if (!saveData.TryGet("mutant" + 0, out Mutant.MutantSaveData mutantData))
             {
-                if (mutantData == null) mutantData = new Mutant.MuatantSvaeData();
+                if (mutantData == null) mutantData = new Mutant.MutantSaveData();
                 mutantData.Legnumber = Mutant.Plugin.initalLegnumber;
                 saveData.Set("mutant" + 0, mutantData);
             }

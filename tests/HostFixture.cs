@@ -69,7 +69,7 @@ internal static class Scene
         return module;
     }
 
-    public static MuatantSvaeData Record(Player player) => Save(player).ForceGet<MuatantSvaeData>("mutant" + player.playerState.playerNumber);
+    public static MutantSaveData Record(Player player) => Save(player).ForceGet<MutantSaveData>("mutant" + player.playerState.playerNumber);
 
     /// <summary>Runs frames of the game and the camera, with the given input held.</summary>
     public static void Run(RainWorldGame game, int frames, Player player = null, Player.InputPackage input = default)

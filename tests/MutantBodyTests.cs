@@ -534,7 +534,7 @@ public class MutantBodyTests
         Plugin.option.Initialnumberoftentacles.Value = 2;
         Scene.Save(player).data.Remove("mutant0");
         Frames(player, 1);
-        MuatantSvaeData record = Scene.Record(player);
+        MutantSaveData record = Scene.Record(player);
         Assert.Equal(2, record.Legnumber);
         Assert.Equal(12, player.slugcatStats.foodToHibernate);
 

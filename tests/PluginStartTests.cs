@@ -67,7 +67,7 @@ public class PluginStartTests
     public void HeadStageFollowsEndingFlagAndHeartLevel(bool readyforending, int heartLevel, int headLevel)
     {
         Room room = Scene.NewRoom();
-        room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().Set("mutant0", new MuatantSvaeData { Legnumber = 2, readyforending = readyforending, HeartLevel = heartLevel });
+        room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().Set("mutant0", new MutantSaveData { Legnumber = 2, readyforending = readyforending, HeartLevel = heartLevel });
         Player player = room.AddPlayer(new UnityEngine.Vector2(300f, 30f));
 
         PlayerModuleManager.PlayerModules.TryGetValue(player, out var module);
@@ -81,7 +81,7 @@ public class PluginStartTests
         Player player = Scene.NewPlayer(true, new SlugcatStats.Name("White"));
 
         Assert.False(PlayerModuleManager.PlayerModules.TryGetValue(player, out _));
-        Assert.False(Scene.Save(player).TryGet("mutant0", out MuatantSvaeData _));
+        Assert.False(Scene.Save(player).TryGet("mutant0", out MutantSaveData _));
     }
 
     [Fact]
@@ -121,6 +121,6 @@ public class PluginStartTests
 
         Assert.Equal(4, data.ForceGet<int>("count"));
         Assert.Equal(0, data.ForceGet<int>("missing"));
-        Assert.Null(data.ForceGet<MuatantSvaeData>("missing"));
+        Assert.Null(data.ForceGet<MutantSaveData>("missing"));
     }
 }

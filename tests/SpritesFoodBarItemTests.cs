@@ -147,7 +147,7 @@ public class SpritesFoodBarItemTests
     public void HeadStageTwoGetsOneRedsIllnessEffectAcrossReinitiation()
     {
         Room room = Scene.NewRoom();
-        room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().Set("mutant0", new MuatantSvaeData { Legnumber = 3, readyforending = true });
+        room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().Set("mutant0", new MutantSaveData { Legnumber = 3, readyforending = true });
         PlayerHooks.setRedsIllness = false;
         Player player = room.AddPlayer(new Vector2(300f, 30f));
         Assert.Equal(2, Scene.Module(player).headLevel);
@@ -258,7 +258,7 @@ public class SpritesFoodBarItemTests
         RainWorldGame game = new RainWorldGame(Plugin.SlugName, true);
         Assert.Equal(24, game.session.characterStats.maxFood);
         Assert.Equal(food, game.session.characterStats.foodToHibernate);
-        game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().TryGet("mutant0", out MuatantSvaeData record);
+        game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData().TryGet("mutant0", out MutantSaveData record);
         Assert.Equal(legs, record.Legnumber);
     }
 
@@ -274,7 +274,7 @@ public class SpritesFoodBarItemTests
     public void SelectMenuContinuePageSetsTheLimitAndTierColours()
     {
         ProcessManager manager = new ProcessManager(new RainWorld());
-        manager.rainWorld.progression.miscProgressionData.GetSlugBaseData().Set("mutant0", new MuatantSvaeData { Legnumber = 1 });
+        manager.rainWorld.progression.miscProgressionData.GetSlugBaseData().Set("mutant0", new MutantSaveData { Legnumber = 1 });
         SlugcatSelectMenu menu = new SlugcatSelectMenu(manager);
         SlugcatSelectMenu.SlugcatPageContinue page = new SlugcatSelectMenu.SlugcatPageContinue(menu, null, 0, Plugin.SlugName);
         HUD.FoodMeter meter = page.hud.foodMeter;

@@ -77,9 +77,9 @@ namespace Mutant
 
                 StoryGameSession storyGameSession = self.room.game.GetStorySession;
                 var slugdata = storyGameSession.saveState.miscWorldSaveData.GetSlugBaseData();
-                if (!slugdata.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData data))
+                if (!slugdata.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData data))
                 {
-                    if (data == null) data = new MuatantSvaeData();
+                    if (data == null) data = new MutantSaveData();
                     data.Legnumber = Plugin.initalLegnumber;
 
                     slugdata.Set("mutant" + self.playerState.playerNumber, data);

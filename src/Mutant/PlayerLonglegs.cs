@@ -76,14 +76,14 @@ namespace Mutant
                 var miscWorldSaveData = self.room.game.GetStorySession.saveState.miscWorldSaveData;
                 var slugBaseData = miscWorldSaveData.GetSlugBaseData();
 
-                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData muatantSvaeData))
+                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
-                    if (muatantSvaeData is null) {muatantSvaeData = new MuatantSvaeData(); }
-                    muatantSvaeData.Legnumber = Plugin.initalLegnumber;
-                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), muatantSvaeData);
+                    if (mutantSaveData is null) {mutantSaveData = new MutantSaveData(); }
+                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
-                Legnumber = muatantSvaeData.Legnumber;
+                Legnumber = mutantSaveData.Legnumber;
             }
             else
             {
@@ -188,14 +188,14 @@ namespace Mutant
                 var miscWorldSaveData = self.room.game.GetStorySession.saveState.miscWorldSaveData;
                 var slugBaseData = miscWorldSaveData.GetSlugBaseData();
 
-                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData muatantSvaeData))
+                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
-                    if (muatantSvaeData is null) { muatantSvaeData = new MuatantSvaeData(); }
-                    muatantSvaeData.Legnumber = Plugin.initalLegnumber;
-                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), muatantSvaeData);
+                    if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
+                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
-                Legnumber = muatantSvaeData.Legnumber;
+                Legnumber = mutantSaveData.Legnumber;
             }
             else
             {
@@ -685,14 +685,14 @@ namespace Mutant
                 var miscWorldSaveData = self.room.game.GetStorySession.saveState.miscWorldSaveData;
                 var slugBaseData = miscWorldSaveData.GetSlugBaseData();
 
-                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData muatantSvaeData))
+                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
-                    if (muatantSvaeData is null) { muatantSvaeData = new MuatantSvaeData(); }
-                    muatantSvaeData.Legnumber = Plugin.initalLegnumber;
-                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), muatantSvaeData);
+                    if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
+                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
-                Legnumber = muatantSvaeData.Legnumber;
+                Legnumber = mutantSaveData.Legnumber;
             }
             else
             {
@@ -801,14 +801,14 @@ namespace Mutant
                 var miscWorldSaveData = self.room.game.GetStorySession.saveState.miscWorldSaveData;
                 var slugBaseData = miscWorldSaveData.GetSlugBaseData();
 
-                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData muatantSvaeData))
+                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
-                    if (muatantSvaeData is null) { muatantSvaeData = new MuatantSvaeData(); }
-                    muatantSvaeData.Legnumber = Plugin.initalLegnumber;
-                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), muatantSvaeData);
+                    if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
+                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
-                Legnumber = muatantSvaeData.Legnumber;
+                Legnumber = mutantSaveData.Legnumber;
             }
             else
             {
@@ -1604,14 +1604,14 @@ namespace Mutant
                 var miscWorldSaveData = self.room.game.GetStorySession.saveState.miscWorldSaveData;
                 var slugBaseData = miscWorldSaveData.GetSlugBaseData();
 
-                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData muatantSvaeData))
+                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
-                    if (muatantSvaeData is null) { muatantSvaeData = new MuatantSvaeData(); }
-                    muatantSvaeData.Legnumber = Plugin.initalLegnumber;
-                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), muatantSvaeData);
+                    if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
+                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
-                Legnumber = muatantSvaeData.Legnumber;
+                Legnumber = mutantSaveData.Legnumber;
             }
             else
             {
@@ -1707,14 +1707,14 @@ namespace Mutant
                 var miscWorldSaveData = self.room.game.GetStorySession.saveState.miscWorldSaveData;
                 var slugBaseData = miscWorldSaveData.GetSlugBaseData();
 
-                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData muatantSvaeData))
+                if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
-                    if (muatantSvaeData is null) { muatantSvaeData = new MuatantSvaeData(); }
-                    muatantSvaeData.Legnumber = Plugin.initalLegnumber;
-                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), muatantSvaeData);
+                    if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
+                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
-                Legnumber = muatantSvaeData.Legnumber;
+                Legnumber = mutantSaveData.Legnumber;
             }
             else
             {

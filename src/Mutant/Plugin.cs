@@ -252,9 +252,9 @@ namespace Mutant
                     // failed TryGet leaves Data at its default, hence the null check. The fresh
                     // record gets Legnumber from the initial tentacle setting and is stored, while
                     // HeartLevel stays 0 and readyforending stays false.
-                    if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
+                    if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData Data))
                     {
-                        if (Data == null) Data = new MuatantSvaeData();
+                        if (Data == null) Data = new MutantSaveData();
                         Data.Legnumber = initalLegnumber;
                         saveData.Set("mutant" + self.playerState.playerNumber, Data);
                     }
@@ -296,9 +296,9 @@ namespace Mutant
 
                 StoryGameSession storyGame = self.room.game.GetStorySession;
                 SlugBaseSaveData saveData = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
-                if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
+                if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData Data))
                 {
-                    if (Data == null) Data = new MuatantSvaeData();
+                    if (Data == null) Data = new MutantSaveData();
                     Data.Legnumber = initalLegnumber;
                     Data.HeartLevel = 0;
                     saveData.Set("mutant" + self.playerState.playerNumber, Data);
@@ -323,9 +323,9 @@ namespace Mutant
             {
                 StoryGameSession storyGame = self.room.game.GetStorySession;
                 SlugBaseSaveData saveData = storyGame.saveState.miscWorldSaveData.GetSlugBaseData();
-                if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MuatantSvaeData Data))
+                if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData Data))
                 {
-                    if (Data == null) Data = new MuatantSvaeData();
+                    if (Data == null) Data = new MutantSaveData();
                     Data.Legnumber = initalLegnumber;
                     Data.HeartLevel = 0;
                     saveData.Set("mutant" + self.playerState.playerNumber, Data);

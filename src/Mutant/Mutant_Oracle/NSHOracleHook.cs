@@ -332,10 +332,10 @@ namespace Mutant.Mutant_Oracle
                                 StoryGameSession storycurrentGameSession = (absplayer.realizedCreature as Player).room.game.GetStorySession;
                                 var slugBaseData = storycurrentGameSession.saveState.miscWorldSaveData.GetSlugBaseData();
 
-                                if (!slugBaseData.TryGet("mutant" + (absplayer.realizedCreature as Player).playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                                if (!slugBaseData.TryGet("mutant" + (absplayer.realizedCreature as Player).playerState.playerNumber.ToString(), out MutantSaveData savedata))
                                 {
 
-                                    if (savedata == null) savedata = new MuatantSvaeData();
+                                    if (savedata == null) savedata = new MutantSaveData();
                                     savedata.Legnumber = initalLegnumber;
 
 

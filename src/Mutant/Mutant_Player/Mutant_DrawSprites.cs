@@ -162,12 +162,12 @@ namespace Mutant.Mutant_Player
                 {
                     StoryGameSession storyGameSession = self.owner.room.game.GetStorySession;
                     global::SlugBase.SaveData.SlugBaseSaveData data = global::SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(storyGameSession.saveState.miscWorldSaveData);
-                    global::Mutant.MuatantSvaeData mydata;
-                    if (!data.TryGet<global::Mutant.MuatantSvaeData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), out mydata))
+                    MutantSaveData mydata;
+                    if (!data.TryGet<MutantSaveData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), out mydata))
                     {
-                        if (mydata == null) mydata = new MuatantSvaeData();
+                        if (mydata == null) mydata = new MutantSaveData();
                         mydata.Legnumber = Plugin.initalLegnumber;
-                        data.Set<global::Mutant.MuatantSvaeData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), mydata);
+                        data.Set<MutantSaveData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), mydata);
                     }
                     tentaclenumber = mydata.Legnumber;
                 }

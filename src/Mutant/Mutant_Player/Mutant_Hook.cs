@@ -140,9 +140,9 @@ namespace Mutant.Mutant_Player
 				if (self.room != null && self.room.game.IsStorySession)
 				{
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -514,9 +514,9 @@ namespace Mutant.Mutant_Player
 				if (self.room != null && self.room.game.IsStorySession)
 				{
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -634,9 +634,9 @@ namespace Mutant.Mutant_Player
 			if (self.room != null && self.room.game.IsStorySession)
 			{
                 SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                 {
-                    if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                    if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                     miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                 }
                 Legnumber = savedata.Legnumber;
@@ -690,9 +690,9 @@ namespace Mutant.Mutant_Player
 				if (self.room != null && self.room.game.IsStorySession)
 				{
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -950,9 +950,9 @@ namespace Mutant.Mutant_Player
 				if (self.room != null && self.room.game.IsStorySession)
 				{
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1125,9 +1125,9 @@ namespace Mutant.Mutant_Player
 				if (self.room != null && self.room.game.IsStorySession)
 				{
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1253,9 +1253,9 @@ namespace Mutant.Mutant_Player
 				if (self.room != null && self.room.game.IsStorySession)
 				{
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1591,9 +1591,9 @@ namespace Mutant.Mutant_Player
 				if (self.room != null && self.room.game.IsStorySession)
 				{
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
-                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MuatantSvaeData savedata))
+                    if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MuatantSvaeData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1677,7 +1677,7 @@ namespace Mutant.Mutant_Player
 			PlayerModuleManager.PlayerModules.TryGetValue(self, out PlayerModuleManager.PlayerModule mod);
 			if (self.room != null && self.room.game.IsStorySession)
 			{
-				MuatantSvaeData savedata = new MuatantSvaeData();
+				MutantSaveData savedata = new MutantSaveData();
 				SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
 				if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out savedata))
 				{ 
@@ -1778,7 +1778,7 @@ namespace Mutant.Mutant_Player
             PlayerModuleManager.PlayerModules.TryGetValue(self, out PlayerModuleManager.PlayerModule mod);
             if (self.room != null && self.room.game.IsStorySession)
             {
-                MuatantSvaeData savedata = new MuatantSvaeData();
+                MutantSaveData savedata = new MutantSaveData();
                 SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                 if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out savedata))
                 {

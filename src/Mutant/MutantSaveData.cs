@@ -3,7 +3,7 @@
  */
 namespace Mutant
 {
-    internal class MuatantSvaeData
+    internal class MutantSaveData
     {
         public int Legnumber;
         public bool isreviving;
