@@ -91,12 +91,12 @@ public class Mutant_FoodBar
             // Reads the SlugBase data kept in this save state's per-world misc save data.
             var saveData = SlugBase.SaveData.SaveDataExtension.GetSlugBaseData(self.saveState.miscWorldSaveData);
             // On a miss the out value may be null, so a fresh record starts at
-            // Plugin.initalLegnumber and is stored under the key "mutant0", where later reads in
+            // Plugin.initialLegnumber and is stored under the key "mutant0", where later reads in
             // this save find it.
             if (!saveData.TryGet("mutant" + 0, out Mutant.MutantSaveData mutantData))
             {
                 if (mutantData == null) mutantData = new Mutant.MutantSaveData();
-                mutantData.Legnumber = Mutant.Plugin.initalLegnumber;
+                mutantData.Legnumber = Mutant.Plugin.initialLegnumber;
                 saveData.Set("mutant" + 0, mutantData);
             }
             // The same record is kept in the progression's data, where the continue page reads it.
@@ -130,7 +130,7 @@ public class Mutant_FoodBar
             if (!saveData.TryGet("mutant" + 0, out Mutant.MutantSaveData mutantData))
             {
                 if (mutantData == null) mutantData = new Mutant.MutantSaveData();
-                mutantData.Legnumber = Mutant.Plugin.initalLegnumber;
+                mutantData.Legnumber = Mutant.Plugin.initialLegnumber;
                 saveData.Set("mutant" + 0, mutantData);
             }
             int requirement = 5;

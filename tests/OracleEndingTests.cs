@@ -34,7 +34,7 @@ public class OracleEndingTests : System.IDisposable
     private static void ClearStatics()
     {
         SSOracleHook.readytoMark = false;
-        NSHOracleHook.FinishiedgoodengTalk1 = false;
+        NSHOracleHook.FinishedGoodEndingTalk1 = false;
         PlayerHooks.setRedsIllness = false;
         Mutant_Ascent.isstartAscent = false;
         Mutant_Ascent.nshNarration = null;
@@ -43,7 +43,7 @@ public class OracleEndingTests : System.IDisposable
         Mutant_GoodEndingHook.nshNarration = null;
         Mutant_GoodEndingHook.locked = false;
         Mutant_GoodEndingHook.shocked = false;
-        Mutant_GoodEndingHook.beginggoodendingTalk = false;
+        Mutant_GoodEndingHook.beganGoodEndingTalk = false;
         Mutant_GoodEndingHook.ColdSmoke1 = null;
         Mutant_GoodEndingHook.ColdSmoke2 = null;
         Mutant_GoodEndingHook.ColdSmoke3 = null;
@@ -204,7 +204,7 @@ public class OracleEndingTests : System.IDisposable
         Assert.Equal(lastLine, lines.Shown.Last());
         Assert.Equal(encounters < 5 ? encounters + 1 : 5, nsh.State.playerEncountersWithMark);
         Assert.Equal(encounters == 4, Scene.Record(player).readyforending);
-        Assert.Equal(talk == "NSH_Mutant_Talk5_goodend", NSHOracleHook.FinishiedgoodengTalk1);
+        Assert.Equal(talk == "NSH_Mutant_Talk5_goodend", NSHOracleHook.FinishedGoodEndingTalk1);
         Assert.False(player.dead);
     }
 
@@ -379,7 +379,7 @@ public class OracleEndingTests : System.IDisposable
 
         // The good-end talk is over (NshMeetsTheMutant): the ending waits while a co-op player is
         // not realized, and starts on the next frame once every player is in the box.
-        NSHOracleHook.FinishiedgoodengTalk1 = true;
+        NSHOracleHook.FinishedGoodEndingTalk1 = true;
         AbstractCreature away = AddAwayPlayer(room);
         Scene.Run(room.game, 1);
         Assert.Null(Mutant_GoodEndingHook.nshNarration);

@@ -209,7 +209,7 @@ public class SpritesFoodBarItemTests
         Player player = BentTail(bend);
         var m = Scene.Module(player);
         Assert.Same(m.tailmesh, Leaser(player).sprites[2]);
-        Assert.Equal(Mathf.Clamp(bend, -90f, 90f), m.num, 2);
+        Assert.Equal(Mathf.Clamp(bend, -90f, 90f), m.tailAngle, 2);
         AssertTailUVs(m.tailmesh, shift);
         AssertOnlyLeasedSpritesDrawn(player);
     }
@@ -223,7 +223,7 @@ public class SpritesFoodBarItemTests
         {
             Player player = BentTail(45f);
             Assert.Same(tail.tailmesh, Leaser(player).sprites[2]);
-            Assert.Equal(45f, tail.num, 2);
+            Assert.Equal(45f, tail.tailAngle, 2);
             AssertTailUVs(tail.tailmesh, 0.125f);
             AssertOnlyLeasedSpritesDrawn(player);
 

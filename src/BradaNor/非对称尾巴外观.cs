@@ -30,7 +30,7 @@ namespace BradaNor
         /// </summary>
         public float movelength;
         private readonly ConditionalWeakTable<PlayerGraphics, StrongBox<float>> movelengths = new();
-        public float num;
+        public float tailAngle;
 
         #endregion Fields
 
@@ -146,8 +146,8 @@ namespace BradaNor
                 // half the height.
                 UnityEngine.Vector2 v = (self.owner.bodyChunks[1].pos - self.owner.bodyChunks[0].pos).normalized;
                 UnityEngine.Vector2 v2 = (self.tail[1].pos - self.tail[0].pos).normalized;
-                num = UnityEngine.Mathf.Clamp(UnityEngine.Vector2.SignedAngle(v, v2), -90f, 90f);
-                movelength = num * (fraction / 90f);
+                tailAngle = UnityEngine.Mathf.Clamp(UnityEngine.Vector2.SignedAngle(v, v2), -90f, 90f);
+                movelength = tailAngle * (fraction / 90f);
                 movelengths.GetOrCreateValue(self).Value = movelength;
             }
         }

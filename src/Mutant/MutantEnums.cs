@@ -32,14 +32,14 @@ namespace Mutant
 {
     public class MutantEnums
     {
-        public static bool registed = false;
+        public static bool registered = false;
 
         public static void RegisterAllEnumExtensions()
         {
 
-            if (!registed)
+            if (!registered)
             {
-                registed = true;
+                registered = true;
 
                 Plugin.ConversationID.RegisterValues();
                 Plugin.MutantCustomAction.RegisterValues();
@@ -56,7 +56,7 @@ namespace Mutant
             Plugin.MutantCustomAction.UnregisterValues();
             Plugin.MutantCustomSubBehaviourID.UnregisterValues();
             Mutant.Mutant_Dream.DreamID.UnregisterValues();
-            registed = false;
+            registered = false;
 
 
         }

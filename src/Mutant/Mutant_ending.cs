@@ -56,7 +56,7 @@ namespace Mutant
 
         public static bool locked;
         public static bool shocked;
-        public static bool beginggoodendingTalk;
+        public static bool beganGoodEndingTalk;
         public static ColdSmoke ColdSmoke1;
         public static ColdSmoke ColdSmoke2;
         public static ColdSmoke ColdSmoke3;
@@ -64,7 +64,7 @@ namespace Mutant
         public static void Hook()
         {
             On.Player.Update += Player_Update; 
-            On.Creature.Update += Cold; ;
+            On.Creature.Update += Cold;
         }
 
       
@@ -80,7 +80,7 @@ namespace Mutant
                 if (!slugdata.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData data))
                 {
                     if (data == null) data = new MutantSaveData();
-                    data.Legnumber = Plugin.initalLegnumber;
+                    data.Legnumber = Plugin.initialLegnumber;
 
                     slugdata.Set("mutant" + self.playerState.playerNumber, data);
                 }
@@ -106,7 +106,7 @@ namespace Mutant
 
 
 
-                if (Mutant.Mutant_Oracle.NSHOracleHook.FinishiedgoodengTalk1)
+                if (Mutant.Mutant_Oracle.NSHOracleHook.FinishedGoodEndingTalk1)
                 {
                     bool shouldTalkGoodEnding = true;
 
@@ -173,10 +173,10 @@ namespace Mutant
 
                     if (nshNarration != null && nshNarration.events.Count > 0)
                     {
-                        beginggoodendingTalk = true;
+                        beganGoodEndingTalk = true;
                     }
 
-                    if (beginggoodendingTalk)
+                    if (beganGoodEndingTalk)
                     {
                         if (nshNarration.events.Count == 1)
                         {
@@ -200,7 +200,7 @@ namespace Mutant
 
             orig.Invoke(self, eu);
 
-            if (beginggoodendingTalk && counter >= 2f )
+            if (beganGoodEndingTalk && counter >= 2f )
             {
                 self.Hypothermia = 1f - nshNarration.events.Count / 16f;
                 if (self.Hypothermia > 0.4f && self.Hypothermia < 0.7f)
@@ -220,7 +220,7 @@ namespace Mutant
                     self.Stun(100);
                 }
             }
-            else if (beginggoodendingTalk)
+            else if (beganGoodEndingTalk)
             {
                 self.Hypothermia = 0f;
             }

@@ -79,7 +79,7 @@ namespace Mutant
                 if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
                     if (mutantSaveData is null) {mutantSaveData = new MutantSaveData(); }
-                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    mutantSaveData.Legnumber = Plugin.initialLegnumber;
                     slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
@@ -191,7 +191,7 @@ namespace Mutant
                 if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
                     if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
-                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    mutantSaveData.Legnumber = Plugin.initialLegnumber;
                     slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
@@ -389,13 +389,13 @@ namespace Mutant
             List<PhysicalObject> list = new List<PhysicalObject>();
 
             //不攻击
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Wuwei")) 
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Wuwei")) 
             {
                 return null;
             }
 
             //自卫
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("self-possessed")) 
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("self-possessed")) 
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -418,7 +418,7 @@ namespace Mutant
             }
 
             //威慑
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Deterred"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Deterred"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -440,7 +440,7 @@ namespace Mutant
             }
 
             //限制
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Restricted"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Restricted"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -458,7 +458,7 @@ namespace Mutant
             }
 
             //大屠杀
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Massacred"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Massacred"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -476,7 +476,7 @@ namespace Mutant
             }
 
             //同类相食
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Internecined"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Internecined"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -526,13 +526,13 @@ namespace Mutant
             List<Creature> list = new List<Creature>();
 
             //不攻击
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("unattacked"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("unattacked"))
             {
                 return null;
             }
 
             //自卫
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("self-possessed"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("self-possessed"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -554,7 +554,7 @@ namespace Mutant
             }
 
             //威慑
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Deterred"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Deterred"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -575,7 +575,7 @@ namespace Mutant
             }
 
             //限制
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Restricted"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Restricted"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -592,7 +592,7 @@ namespace Mutant
             }
 
             //大屠杀
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Massacred"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Massacred"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -609,7 +609,7 @@ namespace Mutant
             }
 
             //同类相食
-            if (module.Plugin.SecongControlLevel == OptionInterface.Translate("Internecined"))
+            if (module.Plugin.SecondControlLevel == OptionInterface.Translate("Internecined"))
             {
                 foreach (UpdatableAndDeletable upable in room.updateList)
                 {
@@ -653,7 +653,7 @@ namespace Mutant
         }
 
         //重置所有触手
-        public void ResettLegs(Player self)
+        public void ResetLegs(Player self)
         {
             PlayerModuleManager.PlayerModules.TryGetValue(self, out var module);
 
@@ -688,7 +688,7 @@ namespace Mutant
                 if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
                     if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
-                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    mutantSaveData.Legnumber = Plugin.initialLegnumber;
                     slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
@@ -804,7 +804,7 @@ namespace Mutant
                 if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
                     if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
-                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    mutantSaveData.Legnumber = Plugin.initialLegnumber;
                     slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
@@ -1607,7 +1607,7 @@ namespace Mutant
                 if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
                     if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
-                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    mutantSaveData.Legnumber = Plugin.initialLegnumber;
                     slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 
@@ -1710,7 +1710,7 @@ namespace Mutant
                 if (!slugBaseData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData mutantSaveData))
                 {
                     if (mutantSaveData is null) { mutantSaveData = new MutantSaveData(); }
-                    mutantSaveData.Legnumber = Plugin.initalLegnumber;
+                    mutantSaveData.Legnumber = Plugin.initialLegnumber;
                     slugBaseData.Set("mutant" + self.playerState.playerNumber.ToString(), mutantSaveData);
                 }
 

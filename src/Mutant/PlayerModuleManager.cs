@@ -28,13 +28,13 @@ namespace Mutant
             public float stuntimer;
             public float timer = 0;
             public float PutinLegtimer = 0;
-            public int explotion_time;
+            public int explosion_time;
             public int ResetingLegtimer = 0;
             public float Lightningtimer;
             public float Sparktimer;
             public float Smoketimer;
             public float ReleaseSmoketimer;
-            public float HugeExplotiontimer;
+            public float HugeExplosiontimer;
             public float NoiseTimer;
             public int heartbeatTimer;
 
@@ -45,8 +45,8 @@ namespace Mutant
             public int MaxLegNumber = 4;
             public int LegLong = 8;
             public bool isHugeDie = false;
-            public bool isExplotion = false;
-            public bool isHugeExplotion = false;
+            public bool isExplosion = false;
+            public bool isHugeExplosion = false;
             public bool isLightning;
             public bool isSpark;
             public bool isSmoke;
@@ -78,7 +78,7 @@ namespace Mutant
             public FAtlas tailAtlas;
             public TriangleMesh tailmesh;
             public float movelength;
-            public float num;
+            public float tailAngle;
             public int stuncounter = 0;
             /// <summary>
             /// Assigned by Player_ctor immediately after the module is added to the table.

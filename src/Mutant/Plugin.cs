@@ -44,7 +44,7 @@ namespace Mutant
         /// <summary>
         /// Each setting property reads through the static option on every access and caches
         /// nothing. option is null until Mod_Init runs, so these properties must not be read before
-        /// the game's mod init. Throwingbonus, Tentaclebonus, autofeed and SecongControlLevel
+        /// the game's mod init. Throwingbonus, Tentaclebonus, autofeed and SecondControlLevel
         /// return the configurable's string value, not a number or flag.
         /// </summary>
         public bool cantwitching => option.twitchingCheckBox.Value;
@@ -56,15 +56,15 @@ namespace Mutant
         public bool fastkill => option.fastKillCheckBox.Value;
         public bool generateshatred => option.hatredCheckBox.Value;
         public bool Traction => option.forcedTractionCheckBox.Value;
-        public string SecongControlLevel => option.ControllevelSlider.Value;
+        public string SecondControlLevel => option.ControllevelSlider.Value;
         public bool OldTentacleclimbing => option.OldTentacleclimbingCheckBox.Value;
         public int maxLegnumber => option.LegsNumberSlider.Value;
         /// <summary>
         /// Static so that Player_ctor, GetHeartLevel and SetHeartLevel can use it as the starting
         /// Legnumber when they create a save record.
         /// </summary>
-        public static int initalLegnumber => option.Initialnumberoftentacles.Value;
-        public int revivelegssnumber => option.ReviveNumberSlider.Value;
+        public static int initialLegnumber => option.Initialnumberoftentacles.Value;
+        public int revivelegsnumber => option.ReviveNumberSlider.Value;
         public bool ManyTentacles => option.manytentaclesCheckBox.Value;
         public bool HeatSpear => option.HeatspearCheckBox.Value;
         public bool AllTentaclesStorage => option.AllTentaclesCheckBox.Value;
@@ -215,7 +215,7 @@ namespace Mutant
             }
         }
         /// <summary>
-        /// Shared by every setting property and by the static initalLegnumber.
+        /// Shared by every setting property and by the static initialLegnumber.
         /// </summary>
         internal static MutantOptions option;
         /// <summary>
@@ -255,7 +255,7 @@ namespace Mutant
                     if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData Data))
                     {
                         if (Data == null) Data = new MutantSaveData();
-                        Data.Legnumber = initalLegnumber;
+                        Data.Legnumber = initialLegnumber;
                         saveData.Set("mutant" + self.playerState.playerNumber, Data);
                     }
                     // Stage 2 needs the ending flag and any heart level except 1. For example,
@@ -299,7 +299,7 @@ namespace Mutant
                 if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData Data))
                 {
                     if (Data == null) Data = new MutantSaveData();
-                    Data.Legnumber = initalLegnumber;
+                    Data.Legnumber = initialLegnumber;
                     Data.HeartLevel = 0;
                     saveData.Set("mutant" + self.playerState.playerNumber, Data);
                 }
@@ -326,7 +326,7 @@ namespace Mutant
                 if (!saveData.TryGet("mutant" + self.playerState.playerNumber, out MutantSaveData Data))
                 {
                     if (Data == null) Data = new MutantSaveData();
-                    Data.Legnumber = initalLegnumber;
+                    Data.Legnumber = initialLegnumber;
                     Data.HeartLevel = 0;
                     saveData.Set("mutant" + self.playerState.playerNumber, Data);
                 }
@@ -362,7 +362,7 @@ namespace Mutant
         /// </summary>
         public class ConversationID
         {
-            public static bool registed;
+            public static bool registered;
             public static SSOracleBehavior.Action MeetMutant;
             public static SSOracleBehavior.SubBehavior.SubBehavID Meet_Mutant;
             public static Conversation.ID Pebbles_Mutant_FirstMeet;
@@ -382,9 +382,9 @@ namespace Mutant
             public static Conversation.ID NSH_Mutant_Talk5_goodend;
             public static void RegisterValues()
             {
-                // Once registed is set, repeat calls return at once, so each name is created only
+                // Once registered is set, repeat calls return at once, so each name is created only
                 // once per registration cycle.
-                if (registed) return;
+                if (registered) return;
                 MeetMutant = new("MeetMutant", true);
                 Meet_Mutant = new("Meet_Mutant", true);
                 Pebbles_Mutant_FirstMeet = new("Pebbles_Mutant_FirstMeet", true);
@@ -392,7 +392,7 @@ namespace Mutant
 
                 Moon_Mutant_FirstMeet = new("Moon_Mutant_FirstMeet", true);
                 Moon_Mutant_AfterMet = new("Moon_Mutant_AfterMet", true);
-                registed = true;
+                registered = true;
                 NSH_Mutant_TalkWithHunter= new("NSH_Mutant_TalkWithHunter", true);
                 NSH_Mutant_TalkWithAliveHunter = new("NSH_Mutant_TalkWithAliveHunter", true);
                 NSH_Mutant_Talk0 = new("NSH_Mutant_Talk0", true);
@@ -407,12 +407,12 @@ namespace Mutant
             }
 
             /// <summary>
-            /// Does nothing unless registration has happened. Because it clears registed at the
+            /// Does nothing unless registration has happened. Because it clears registered at the
             /// end, a later RegisterValues call creates the values again.
             /// </summary>
             public static void UnregisterValues()
             {
-                if (registed == false) return;
+                if (registered == false) return;
 
 
                 MeetMutant.Unregister();
@@ -439,7 +439,7 @@ namespace Mutant
                 NSH_Mutant_Talk5_goodend.Unregister();
                 NSH_Mutant_TalkWithHunter.Unregister();
                 NSH_Mutant_TalkWithAliveHunter.Unregister();
-                registed = false;
+                registered = false;
             }
 
         }
@@ -449,7 +449,7 @@ namespace Mutant
         /// </summary>
         public class MutantCustomAction
         {
-            public static bool registed;
+            public static bool registered;
             public static CustomOracleBehaviour.CustomAction NSHMeetMutant;
             public static CustomOracleBehaviour.CustomAction MeetMutant_Init;
             public static CustomOracleBehaviour.CustomAction MeetMutant_Talk0;
@@ -467,8 +467,8 @@ namespace Mutant
             /// </summary>
             public static void RegisterValues()
             {
-                if (registed) return;
-                registed = true;
+                if (registered) return;
+                registered = true;
                 NSHMeetMutant = new("NSHMeetMutant", true);
                 MeetMutant_Init = new("MeetMutant_Init", true);
                 MeetMutant_Talk0 = new("MeetMutant_Talk0", true);
@@ -484,9 +484,9 @@ namespace Mutant
             }
             public static void UnregisterValues()
             {
-                if (registed == true)
+                if (registered == true)
                 {
-                    registed = false;
+                    registered = false;
                     NSHMeetMutant.Unregister();
                     MeetMutant_Init.Unregister();
                     MeetMutant_Talk0.Unregister();
@@ -508,22 +508,22 @@ namespace Mutant
         /// </summary>
         public class MutantCustomSubBehaviourID
         {
-            public static bool registed;
+            public static bool registered;
             public static CustomOracleBehaviour.CustomSubBehaviour.CustomSubBehaviourID NSHMeet_Mutant;
             public static void RegisterValues()
             {
-                if (registed == false)
+                if (registered == false)
                 {
-                    registed = true;
+                    registered = true;
                     NSHMeet_Mutant = new("NSHMeet_Mutant", true);
                 }
 
             }
             public static void UnregisterValues()
             {
-                if (registed == true)
+                if (registered == true)
                 {
-                    registed = false;
+                    registered = false;
                     NSHMeet_Mutant.Unregister();
                 }
             }

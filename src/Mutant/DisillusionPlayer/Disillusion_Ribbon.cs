@@ -2,7 +2,7 @@
  * Holds the state for a ribbon chain attached to one body chunk of a creature and computes target
  * positions for its points. RibbonPointList keeps pointcount rows of three vectors, and aim reads
  * slot 0 of each row as a point's position. The first two targets sit fixed distances out from the
- * chunk, and each later target extends the line through the previous two points by Leight.
+ * chunk, and each later target extends the line through the previous two points by Length.
  */
 using RWCustom;
 
@@ -16,10 +16,10 @@ namespace Mutant.DisillusionPlayer
 		public float dir;
 		public int pointcount;
 		public UnityEngine.Vector2[,] RibbonPointList;
-		public float Leight;
+		public float Length;
 		public float soft;
 
-		public Disillusion_Ribbon(Creature owner, int spriteindex, UnityEngine.Vector2 offset, float dir, int pointcount, float leight, float soft)
+		public Disillusion_Ribbon(Creature owner, int spriteindex, UnityEngine.Vector2 offset, float dir, int pointcount, float length, float soft)
 		{
 
 			this.owner = owner;
@@ -28,7 +28,7 @@ namespace Mutant.DisillusionPlayer
 			this.dir = dir;
 			this.pointcount = pointcount;
 			this.RibbonPointList = new UnityEngine.Vector2[pointcount, 3];
-			this.Leight = leight;
+			this.Length = length;
 			this.soft = soft;
 
 		}
@@ -52,11 +52,11 @@ namespace Mutant.DisillusionPlayer
 			}
 			else
 			{
-				// For example, point 0 at (0,0) and point 1 at (0,3) with Leight 5 give direction
+				// For example, point 0 at (0,0) and point 1 at (0,3) with Length 5 give direction
 				// (0,1) and target (0,8). The index must be below pointcount. If the two points
 				// coincide, the direction is zero and the target equals point index-1.
 				UnityEngine.Vector2 normalized = (RibbonPointList[index - 1, 0] - RibbonPointList[index - 2, 0]).normalized;
-				return RibbonPointList[index - 1, 0] + Leight * normalized;
+				return RibbonPointList[index - 1, 0] + Length * normalized;
 			}
 		}
 		public void Ribbon_basephysical()

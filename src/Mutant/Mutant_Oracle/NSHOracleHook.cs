@@ -25,7 +25,7 @@ namespace Mutant.Mutant_Oracle
         public static Hook hook_AddConversationEventsHook;
         public static Hook hook_UpdateHook;
 
-        public static bool FinishiedgoodengTalk1;
+        public static bool FinishedGoodEndingTalk1;
 
         public static void Init()
         {
@@ -336,7 +336,7 @@ namespace Mutant.Mutant_Oracle
                                 {
 
                                     if (savedata == null) savedata = new MutantSaveData();
-                                    savedata.Legnumber = initalLegnumber;
+                                    savedata.Legnumber = initialLegnumber;
 
 
                                 }
@@ -376,7 +376,7 @@ namespace Mutant.Mutant_Oracle
                 {
                     if (owner.conversation.events.Count == 0)
                     {
-                        FinishiedgoodengTalk1 = true;
+                        FinishedGoodEndingTalk1 = true;
                     }
                 }
                 if ((action == MutantCustomAction.MeetMutant_Talk0 || action == MutantCustomAction.MeetMutant_WithHunter || action == MutantCustomAction.MeetMutant_WithAliveHunter || 

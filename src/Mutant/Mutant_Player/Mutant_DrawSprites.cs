@@ -166,7 +166,7 @@ namespace Mutant.Mutant_Player
                     if (!data.TryGet<MutantSaveData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), out mydata))
                     {
                         if (mydata == null) mydata = new MutantSaveData();
-                        mydata.Legnumber = Plugin.initalLegnumber;
+                        mydata.Legnumber = Plugin.initialLegnumber;
                         data.Set<MutantSaveData>("mutant" + (self.owner as Player).playerState.playerNumber.ToString(), mydata);
                     }
                     tentaclenumber = mydata.Legnumber;

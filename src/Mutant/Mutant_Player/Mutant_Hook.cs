@@ -23,8 +23,8 @@ namespace Mutant.Mutant_Player
 		public static bool electrocution { get { return Plugin.option.electrocutionCheckBox.Value; } }
 		public static bool Immune { get { return Plugin.option.ImmuneanesthesiaCheckBox.Value; } }
 		public static int maxLegnumber { get { return Plugin.option.LegsNumberSlider.Value; } } //maxlegnumber
-		public static int initalLegnumber { get { return Plugin.option.Initialnumberoftentacles.Value; } } //initallegnumber
-		public static int revivelegssnumber { get { return Plugin.option.ReviveNumberSlider.Value; } } //revive
+		public static int initialLegnumber { get { return Plugin.option.Initialnumberoftentacles.Value; } } //initiallegnumber
+		public static int revivelegsnumber { get { return Plugin.option.ReviveNumberSlider.Value; } } //revive
 		public static bool ManyTentacles { get { return Plugin.option.manytentaclesCheckBox.Value; } }
 		public static bool HeatSpear { get { return Plugin.option.HeatspearCheckBox.Value; } }
         public static bool AllTentaclesStorage {get { return Plugin.option.AllTentaclesCheckBox.Value; } }
@@ -142,7 +142,7 @@ namespace Mutant.Mutant_Player
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                     if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -415,7 +415,7 @@ namespace Mutant.Mutant_Player
                 if (!self.dead && !mod.Reviving)
                 {
                     mod.timer = 0f;
-					mod.explotion_time = 0;
+					mod.explosion_time = 0;
 					mod.StartRevive = false;
 					mod.Reviving = false;
                 }
@@ -438,16 +438,16 @@ namespace Mutant.Mutant_Player
                     self.Stun(100);
                     if (mod.timer >= 3f)
                     {
-                        if (mod.explotion_time <= 1)
+                        if (mod.explosion_time <= 1)
                         {
-                            mod.isExplotion = true;
+                            mod.isExplosion = true;
                             mod.isSmoke = true;
                             mod.timer = 0f;
-                            mod.explotion_time += 1;
+                            mod.explosion_time += 1;
                         }
                         else
                         {
-                            ReduceLeg(self, revivelegssnumber);
+                            ReduceLeg(self, revivelegsnumber);
                             Revive_Explosion(self, self.mainBodyChunk.pos);
                             Revive_Explosion(self, self.mainBodyChunk.pos);
                             Revive_Explosion(self, self.mainBodyChunk.pos);
@@ -488,15 +488,15 @@ namespace Mutant.Mutant_Player
 				PlayerModuleManager.PlayerModules.TryGetValue(self, out PlayerModuleManager.PlayerModule mod);
 				if (mod.isHugeDie)
 				{
-					mod.HugeExplotiontimer += Time.deltaTime;
+					mod.HugeExplosiontimer += Time.deltaTime;
 					mod.isLightning = true;
 					mod.isSmoke = true;
 					mod.isSpark = true;
-					if (mod.HugeExplotiontimer >= 5f)
+					if (mod.HugeExplosiontimer >= 5f)
 					{
-						mod.isHugeExplotion = true;
+						mod.isHugeExplosion = true;
 						mod.isHugeDie = false;
-						mod.HugeExplotiontimer = 0f;
+						mod.HugeExplosiontimer = 0f;
 						mod.isLightning = false;
 						mod.isSpark = false;
 					}
@@ -516,7 +516,7 @@ namespace Mutant.Mutant_Player
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                     if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -614,7 +614,7 @@ namespace Mutant.Mutant_Player
                     mod.ResetingLegtimer++;
                     if (mod.ResetingLegtimer < 5)
                     {
-                        PlayerLonglegs.Get(self).ResettLegs(self);
+                        PlayerLonglegs.Get(self).ResetLegs(self);
                     }
 					else
 					{
@@ -636,7 +636,7 @@ namespace Mutant.Mutant_Player
                 SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                 if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                 {
-                    if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                    if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                     miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                 }
                 Legnumber = savedata.Legnumber;
@@ -680,7 +680,7 @@ namespace Mutant.Mutant_Player
 		public static void Player_Strength(On.Player.orig_Update orig, Player self, bool eu)
 		{
 			bool flip = self.animation == Player.AnimationIndex.Flip;
-			bool roket = self.animation == Player.AnimationIndex.RocketJump;
+			bool wasRocketJump = self.animation == Player.AnimationIndex.RocketJump;
 			bool climb = self.bodyMode == Player.BodyModeIndex.CorridorClimb;
 			orig(self, eu);
 			if (self.slugcatStats.name.value == "Mutant")
@@ -692,7 +692,7 @@ namespace Mutant.Mutant_Player
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                     if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -722,7 +722,7 @@ namespace Mutant.Mutant_Player
 								}
 							}
 						}
-						if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+						if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 						{
 							self.firstChunk.vel.x *= 2;
 							self.firstChunk.vel.y += 2;
@@ -763,7 +763,7 @@ namespace Mutant.Mutant_Player
 								}
 							}
 						}
-						if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+						if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 						{
 							self.firstChunk.vel.x *= 2;
 							self.firstChunk.vel.y += 2;
@@ -790,7 +790,7 @@ namespace Mutant.Mutant_Player
 						{
 							self.firstChunk.vel.y *= 1.5f;
 						}
-						if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+						if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 						{
 							self.firstChunk.vel.x *= 1.5f;
 						}
@@ -815,7 +815,7 @@ namespace Mutant.Mutant_Player
 								}
 							}
 						}
-						if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+						if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 						{
 							self.firstChunk.vel.x *= 2;
 							self.firstChunk.vel.y += 2;
@@ -842,7 +842,7 @@ namespace Mutant.Mutant_Player
 						{
 							self.firstChunk.vel.y *= 1.5f;
 						}
-						if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+						if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 						{
 							self.firstChunk.vel.x *= 1.5f;
 						}
@@ -855,7 +855,7 @@ namespace Mutant.Mutant_Player
 							{
 								self.firstChunk.vel.y *= 0.8f;
 							}
-							if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+							if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 							{
 								self.firstChunk.vel.x *= 0.8f;
 							}
@@ -871,7 +871,7 @@ namespace Mutant.Mutant_Player
 								self.firstChunk.vel.y *= 0.6f;
 								if(cantwitching) self.Stun(30);
 							}
-							if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+							if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 							{
 								self.firstChunk.vel.x *= 0.8f;
 								if (cantwitching) self.Stun(30);
@@ -891,7 +891,7 @@ namespace Mutant.Mutant_Player
 						{
 							self.firstChunk.vel.y *= 0.8f;
 						}
-						if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+						if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 						{
 							self.firstChunk.vel.x *= 0.8f;
 						}
@@ -907,7 +907,7 @@ namespace Mutant.Mutant_Player
 							self.firstChunk.vel.y *= 0.6f;
 							if (cantwitching) self.Stun(30);
 						}
-						if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+						if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 						{
 							self.firstChunk.vel.x *= 0.8f;
 							if (cantwitching) self.Stun(30);
@@ -925,7 +925,7 @@ namespace Mutant.Mutant_Player
 						self.firstChunk.vel.y *= 0.6f;
 						if (cantwitching) self.Stun(30);
 					}
-					if (self.animation == Player.AnimationIndex.RocketJump && !roket)
+					if (self.animation == Player.AnimationIndex.RocketJump && !wasRocketJump)
 					{
 						self.firstChunk.vel.x *= 0.8f;
 						if (cantwitching) self.Stun(30);
@@ -952,7 +952,7 @@ namespace Mutant.Mutant_Player
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                     if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1127,7 +1127,7 @@ namespace Mutant.Mutant_Player
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                     if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1255,7 +1255,7 @@ namespace Mutant.Mutant_Player
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                     if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1436,15 +1436,15 @@ namespace Mutant.Mutant_Player
         public static void ParticleEffect(Player self)
         {
             PlayerModuleManager.PlayerModules.TryGetValue(self, out PlayerModuleManager.PlayerModule mod);
-            if (mod.isExplotion)
+            if (mod.isExplosion)
             {
                 Revive_Explosion(self, self.firstChunk.pos);
-                mod.isExplotion = false;
+                mod.isExplosion = false;
             }
-			if (mod.isHugeExplotion)
+			if (mod.isHugeExplosion)
 			{
 				Huge_Explosion(self, self.firstChunk.pos);
-				mod.isHugeExplotion = false;
+				mod.isHugeExplosion = false;
 			}
 
             if (mod.isLightning)
@@ -1460,10 +1460,10 @@ namespace Mutant.Mutant_Player
                         FloatRect floatRect = self.room.RoomRect;
                         floatRect = Custom.RectCollision(start, farPoint, floatRect.Grow(200f));
                         Vector2 boltEnd = floatRect.GetCorner(FloatRect.CornerLabel.D);
-                        MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(self.firstChunk.pos, boltEnd, 0,Mathf.Lerp(0.5f, 0.1f, Random.value));
-                        obj.color = self.ShortCutColor();
-                        obj.intensity = 1f;
-                        self.room.AddObject(obj);
+                        MoreSlugcats.LightningBolt bolt = new MoreSlugcats.LightningBolt(self.firstChunk.pos, boltEnd, 0,Mathf.Lerp(0.5f, 0.1f, Random.value));
+                        bolt.color = self.ShortCutColor();
+                        bolt.intensity = 1f;
+                        self.room.AddObject(bolt);
 
                     }
                     mod.Lightningtimer = 0;
@@ -1528,10 +1528,10 @@ namespace Mutant.Mutant_Player
                 FloatRect floatRect = player.room.RoomRect;
                 floatRect = Custom.RectCollision(start, farPoint, floatRect.Grow(200f));
                 Vector2 boltEnd = floatRect.GetCorner(FloatRect.CornerLabel.D);
-                MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(player.firstChunk.pos, boltEnd, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
-                obj.color = player.ShortCutColor();
-                obj.intensity = 1f;
-                player.room.AddObject(obj);
+                MoreSlugcats.LightningBolt bolt = new MoreSlugcats.LightningBolt(player.firstChunk.pos, boltEnd, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
+                bolt.color = player.ShortCutColor();
+                bolt.intensity = 1f;
+                player.room.AddObject(bolt);
 
             }
 
@@ -1558,10 +1558,10 @@ namespace Mutant.Mutant_Player
 				FloatRect floatRect = player.room.RoomRect;
 				floatRect = Custom.RectCollision(start, farPoint, floatRect.Grow(200f));
 				Vector2 boltEnd = floatRect.GetCorner(FloatRect.CornerLabel.D);
-				MoreSlugcats.LightningBolt obj = new MoreSlugcats.LightningBolt(player.firstChunk.pos, boltEnd, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
-				obj.color = player.ShortCutColor();
-				obj.intensity = 3f;
-				player.room.AddObject(obj);
+				MoreSlugcats.LightningBolt bolt = new MoreSlugcats.LightningBolt(player.firstChunk.pos, boltEnd, 0, Mathf.Lerp(0.5f, 0.1f, Random.value));
+				bolt.color = player.ShortCutColor();
+				bolt.intensity = 3f;
+				player.room.AddObject(bolt);
 
 			}
 
@@ -1593,7 +1593,7 @@ namespace Mutant.Mutant_Player
                     SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                     if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out MutantSaveData savedata))
                     {
-                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initalLegnumber;
+                        if (savedata == null) savedata = new MutantSaveData(); savedata.Legnumber = initialLegnumber;
                         miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                     }
                     Legnumber = savedata.Legnumber;
@@ -1612,7 +1612,7 @@ namespace Mutant.Mutant_Player
 					}
 					else if (!mod.Reviving && mod.dietimer == 0f && !self.dead && self.room != null)
 					{
-						if (Legnumber >= revivelegssnumber && self != null)
+						if (Legnumber >= revivelegsnumber && self != null)
 						{
 							mod.StartRevive = true;
 							mod.Reviving = true;
@@ -1643,7 +1643,7 @@ namespace Mutant.Mutant_Player
 					}
 					if (!mod.Reviving && mod.dietimer == 0f && !self.dead && self.room != null)
 					{
-						if (Legnumber >= revivelegssnumber && self != null)
+						if (Legnumber >= revivelegsnumber && self != null)
 						{
 							mod.StartRevive = true;
 							mod.Reviving = true;
@@ -1681,7 +1681,7 @@ namespace Mutant.Mutant_Player
 				SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
 				if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out savedata))
 				{ 
-					savedata.Legnumber = initalLegnumber;
+					savedata.Legnumber = initialLegnumber;
 					miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
 				}
 				if(ManyTentacles)
@@ -1782,7 +1782,7 @@ namespace Mutant.Mutant_Player
                 SlugBaseSaveData miscData = self.room.game.GetStorySession.saveState.miscWorldSaveData.GetSlugBaseData(); //파일 불러오기
                 if (!miscData.TryGet("mutant" + self.playerState.playerNumber.ToString(), out savedata))
                 {
-                    savedata.Legnumber = initalLegnumber;
+                    savedata.Legnumber = initialLegnumber;
                     miscData.Set("mutant" + self.playerState.playerNumber.ToString(), savedata);
                 }
                 if(number < 0)
@@ -1934,8 +1934,8 @@ namespace Mutant.Mutant_Player
 				float lengthy = mod.tailAtlas._elementsByName["atlases/tail"].uvTopRight.y - mod.tailAtlas._elementsByName["atlases/tail"].uvBottomLeft.y;
 				Vector2 bodyDirection = (self.owner.bodyChunks[1].pos - self.owner.bodyChunks[0].pos).normalized;
 				Vector2 tailDirection = ((self.tail[1]).pos - (self.tail[0]).pos).normalized;
-				mod.num = Mathf.Clamp(Vector2.SignedAngle(bodyDirection, tailDirection), -90f, 90f);
-				mod.movelength = mod.num * (lengthy / 90f);
+				mod.tailAngle = Mathf.Clamp(Vector2.SignedAngle(bodyDirection, tailDirection), -90f, 90f);
+				mod.movelength = mod.tailAngle * (lengthy / 90f);
 			}
 		}
 
